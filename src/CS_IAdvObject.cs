@@ -18,10 +18,3 @@ public interface ICustomEventArgs
     IAdvExecuter executer { get; }
     System.Func<bool> isNextTextGetter { get; }
 }
-
-public interface ITyranoTag
-{
-    string tag { get; }
-    void Execute(List<string> argments, string name);
-    IObservable<Unit> onPassAsObservable { get; }
-}

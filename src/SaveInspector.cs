@@ -211,9 +211,9 @@ public class SaveInspector : MonoBehaviour {
         }
         _instance = this;
 
-        Load();
         SaveManager.Initialize();
         SaveManager.LoadData();
+        Load();
         DontDestroyOnLoad(this);
     }
 

@@ -1,0 +1,50 @@
+// Stand-in for Unity's assets and sound: blank placeholder assets with a name, and an AudioSource that keeps play state.
+namespace UnityEngine {
+    /// <summary>A blank asset; scene builders make placeholders by name.</summary>
+    public class Sprite : Object { public Sprite(string name) { this.name = name; } }
+    public class Font : Object { public Font(string name) { this.name = name; } }
+    public class Material : Object { public Material(string name) { this.name = name; } }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+    public sealed class AudioClip : Object {
+        public float length { get; private set; }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, length = (float)lengthSamples / frequency };
+    }
+
+    /// <summary>Plays a clip for its length (no sound output); starts and stops are traced for the host.</summary>
+    public class AudioSource : Behaviour {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; } = 1;
+        public bool isPlaying { get; private set; }
+        public float time { get; set; }
+        float _delay;
+
+        public void Play(ulong delay = 0) {
+            time = 0;
+            _delay = delay / 44100f;
+            isPlaying = true;
+            Engine.Emit("sound start: " + (clip ? clip.name : "(none)") + (loop ? " (loop)" : ""));
+        }
+
+        public void Stop() {
+            if (!isPlaying) return;
+            isPlaying = false;
+            time = 0;
+            Engine.Emit("sound stop: " + (clip ? clip.name : "(none)"));
+        }
+
+        void Update() {
+            if (!isPlaying) return;
+            if (_delay > 0) { _delay -= Time.deltaTime; return; }
+            if (!clip) { Stop(); return; }
+            time += Time.deltaTime;
+            if (time < clip.length) return;
+            if (loop) time -= clip.length;
+            else Stop();
+        }
+
+        void OnDestroy() => Stop();
+    }
+}
