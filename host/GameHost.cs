@@ -49,6 +49,12 @@ public class GameHost {
             case "click": Click(arg); break;
             case "mouse": Mouse(arg); break;
             case "select": WithObject(arg, go => EventSystem.current?.SetSelectedGameObject(go)); Engine.RunFrame(); break;
+            case "pick": WithObject(words[1], go => go.GetComponent<Dropdown>().value = int.Parse(words[2])); Engine.RunFrame(); break;
+            case "press": Rewired.ReInput.players.GetPlayer(0).Press(arg); Engine.RunFrame(); Engine.RunFrame(); break;
+            case "axis": Rewired.ReInput.players.GetPlayer(0).SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); Engine.RunFrame(); break;
+            case "connect": Rewired.ReInput.Connect(arg); Engine.RunFrame(); break;
+            case "disconnect": Rewired.ReInput.Disconnect(); Engine.RunFrame(); break;
+            case "resize": UnityEngine.Screen.SetResolution(int.Parse(words[1]), int.Parse(words[2]), false); Engine.RunFrame(); break;
             case "screen": Screen(); break;
             case "quit": Application.Quit(); break;
             default: _output.WriteLine("unknown command: " + words[0]); break;
@@ -97,7 +103,8 @@ public class GameHost {
     }
 
     static string Describe(Behaviour b) => b switch {
-        Text t => $"text=\"{t.text.Replace("\n", "\\n")}\"" + (t.color.a < 1 ? $" alpha={t.color.a:F2}" : ""),
+        Text t => $"text=\"{t.text.Replace("\n", "\\n")}\"" + (t.color.a < 1 ? $" alpha={t.color.a:F2}" : "") + (t.fontStyle == FontStyle.Bold ? " bold" : ""),
+        Dropdown d => $"dropdown=\"{d.captionText}\" ({d.value + 1} of {d.options.Count})",
         Image i => $"image={(i.sprite ? i.sprite.name : "none")} alpha={i.color.a:F2}",
         Button btn => "button" + (btn.interactable ? "" : " (not interactable)"),
         _ => null,

@@ -74,9 +74,9 @@ public class ScenarioDropdown : MonoBehaviour
 		// The folder is the base path followed by the language name, for example
 		// ".../Scenario/Japanese".
 		var basePath = Application.streamingAssetsPath + "/" + ScenarioHierarchy.basePath + langage;
-		// Turns every separator into a backslash, so the prefix removal below only matches paths
-		// in that form.
-		basePath = basePath.ReplaceAll("/", @"\");
+		// Turns every separator into this system's, so the prefix removal below matches the listed
+		// paths.
+		basePath = basePath.ReplaceAll("/", Path.DirectorySeparatorChar.ToString());
 		
 		// フォルダが取得できなかったら表示せず、初期化する
 		if (!Directory.Exists(basePath))
@@ -92,7 +92,7 @@ public class ScenarioDropdown : MonoBehaviour
 		// extension. A name with no dot makes LastIndexOf return -1, and Substring then throws.
 		var txtFileList = Directory.GetFiles(basePath, "*", SearchOption.TopDirectoryOnly)
 								.Where(m=> !Regex.Match(m, @".meta$").Success)
-								.Select(m => m.Replace(basePath + @"\", ""))
+								.Select(m => m.Replace(basePath + Path.DirectorySeparatorChar, ""))
 								.Select(m => m.Substring(0, m.LastIndexOf(".")));
 
 		// ファイル名一覧を保持する

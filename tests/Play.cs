@@ -17,6 +17,7 @@ public sealed class Play : IDisposable {
     public Play Start(string steamLanguage = "english") {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", dataPath);
         Environment.SetEnvironmentVariable("STEAM_UI_LANGUAGE", steamLanguage);
+        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS", Path.Combine(dataPath, "StreamingAssets"));
         _host = new GameHost(output);
         _host.Start();
         return this;
@@ -25,6 +26,13 @@ public sealed class Play : IDisposable {
     public Play Run(params string[] commands) {
         foreach (var command in commands) _host.Run(command);
         return this;
+    }
+
+    /// <summary>Writes a scenario file where ScenarioHierarchy reads it.</summary>
+    public static void WriteScenario(string dataPath, string language, string name, string text) {
+        var folder = Path.Combine(dataPath, "StreamingAssets", "Scenario", language);
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, name + ".txt"), text);
     }
 
     /// <summary>What the screen command prints now.</summary>

@@ -14,7 +14,7 @@ public class StartTests {
         var title = play.Screen();
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
         Assert.Contains("* sound start: audio_12905 (loop)", play.output.ToString());
-        Assert.Contains("/Canvas/StartButton image=button alpha=1.00 button [selected]", title);
+        Assert.Contains("/Canvas/Menu/StartButton image=button alpha=1.00 button [selected]", title);
         Assert.DoesNotContain("Splash", title);
         Assert.DoesNotContain("/FaderCanvas/Fader ", title);
     }

@@ -1,5 +1,6 @@
 // The scene builders: what Unity would load from the game's .unity files, registered under the scene names the code loads.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,6 +12,8 @@ static partial class Scenes {
         Engine.RegisterScene(Boot, BuildBoot);
         Engine.RegisterScene(Initializer, BuildInitializer);
         Engine.RegisterScene(nameof(SceneType.Title), BuildTitle);
+        Engine.RegisterScene(nameof(SceneType.Scenario), BuildScenario);
+        Engine.RegisterScene(nameof(SceneType.Test), BuildTest);
     }
 
     static void BuildBoot() {
@@ -35,6 +38,8 @@ static partial class Scenes {
 
         Make.Add<SaveInspector>("SaveInspector").Set("_saveKey", "TelephoneProjectSave");
         Make.Add<ScenarioHierarchy>("ScenarioHierarchy").Set("_basePath", "Scenario/");
+        Make.Add<RewiredControllerConectionManager>("RewiredControllerConectionManager");
+        Make.Add<UISelectManager>("UISelectManager");
         Make.Add<AudioManager>("AudioManager").Set("_clipList", new[] { Make.Clip("audio_12905", 120) });
         var fader = Make.Node("FaderCanvas");
         var loadingLogo = Make.Image("LoadingLogo", fader, "loading");
@@ -49,7 +54,55 @@ static partial class Scenes {
 
     static void BuildTitle() {
         var canvas = Canvas();
-        var start = Make.Button("StartButton", canvas, "Start");
+        var logo = Make.Image("Logo", canvas, "title_logo_ja");
+        logo.gameObject.AddComponent<ImageLocalization>().Set("_spriteList", Sprites("title_logo_ja", "title_logo_en", "title_logo_zh"));
+        logo.gameObject.AddComponent<Animator>();
+        logo.gameObject.AddComponent<AnimationLocalization>().Set("_animatorControllerList",
+            new[] { "title_logo_ja", "title_logo_en", "title_logo_zh" }.Select(n => new RuntimeAnimatorController(n)));
+
+        var menu = Make.Node("Menu", canvas);
+        menu.AddComponent<VerticalLayoutGroup>();
+        menu.AddComponent<LayoutSpacingLocalization>().Set("_spaceList", new List<float> { 20, 30, 25 });
+        var start = Make.Button<SighUIButton>("StartButton", menu, "はじめる");
+        start.gameObject.AddComponent<GameStartButton>().Set("_defaultScenarioName", "day1");
+        var startLabel = start.transform.GetChild(0).gameObject;
+        startLabel.AddComponent<TextLocalization>().Set("_textList", new[] { "はじめる", "Start", "开始" });
+        startLabel.AddComponent<FontLocalization>().Set("_fontList", new[] { new Font("font_ja"), new Font("font_en"), new Font("font_zh") });
+        startLabel.AddComponent<TextLineSpacingLocalization>().Set("_lineSpacingList", new List<float> { 1.2f, 1f, 1.1f });
+        Make.Button<SighUIButton>("ScenarioButton", menu, "Prologue").gameObject.AddComponent<ScenarioStartButton>().Set("_startScenarioName", "day1");
+        var staffRollButton = Make.Button<SighUIButton>("StaffRollButton", menu, "Staff");
+        Make.Button<SighUIButton>("TestButton", menu, "Test").gameObject.AddComponent<SceneChangeButton>().Set("_toScene", SceneType.Test);
+        Make.Button<SighUIButton>("DeleteSaveButton", menu, "Delete save").gameObject.AddComponent<SaveDataDeleteButton>();
+        Make.Button<SighUIButton>("ExitButton", menu, "Exit").gameObject.AddComponent<ApplicationExitButton>();
+
+        var languages = Make.Node("Languages", canvas);
+        foreach (var (name, label, language) in new[] { ("JapaneseButton", "日本語", LanguageType.Japanese), ("EnglishButton", "English", LanguageType.English), ("ChineseButton", "简体中文", LanguageType.SimplifiedChinese) }) {
+            var button = Make.Button<SighUIButton>(name, languages, label);
+            button.gameObject.AddComponent<LanguageSelectButton>().Set("_label", button.GetComponentInChildren<Text>()).Set("_languageType", language);
+        }
+        Make.Add<Dropdown>("LanguageDropdown", canvas).gameObject.AddComponent<LangageDropdown>().Set("_dropdownFieldList", new[] { "日本語", "English", "简体中文" });
+        Make.Add<Dropdown>("ScenarioDropdown", canvas).gameObject.AddComponent<ScenarioDropdown>();
+        Make.Text("VersionText", canvas).gameObject.AddComponent<VersionText>().Set("_head", "ver ");
+
+        var staffRoll = Make.Node("StaffRoll", canvas);
+        ((RectTransform)staffRoll.transform).sizeDelta = new Vector2(1920, 1080);
+        var credits = Make.Text("Credits", staffRoll, "Staff\nScenario, program, art and sound: the team");
+        credits.rectTransform.sizeDelta = new Vector2(1920, 2000);
+        var skip = Make.Button("SkipButton", staffRoll, "Skip");
+        var scroller = staffRoll.AddComponent<StaffRollScroller>()
+            .Set("_scrollArea", staffRoll.transform).Set("_scrollTarget", credits.rectTransform).Set("_scrollSpeedPerSec", 300f);
+        skip.onClick.AddListener(scroller.CancelScrollSequence);
+        scroller.enabled = false;
+        credits.gameObject.SetActive(false);
+        skip.gameObject.SetActive(false);
+        staffRollButton.gameObject.AddComponent<ViewStaffRollButton>().Set("_staffRollScroller", scroller);
+
         Make.Add<TitleControl>("TitleControl", canvas).Set("_firstSelectButton", start);
     }
+
+    static void BuildScenario() => Canvas();
+
+    static void BuildTest() => Canvas();
+
+    static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();
 }

@@ -136,6 +136,12 @@ namespace UniRx {
                 unityEvent.AddListener(call);
                 return () => unityEvent.RemoveListener(call);
             });
+        public static IObservable<T> AsObservable<T>(this UnityEvent<T> unityEvent) =>
+            Rx.Create<T>(observer => {
+                UnityAction<T> call = observer.OnNext;
+                unityEvent.AddListener(call);
+                return () => unityEvent.RemoveListener(call);
+            });
         public static IObservable<Unit> OnClickAsObservable(this UnityEngine.UI.Button button) => button.onClick.AsObservable();
     }
 }

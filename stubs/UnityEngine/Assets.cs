@@ -4,6 +4,15 @@ namespace UnityEngine {
     public class Sprite : Object { public Sprite(string name) { this.name = name; } }
     public class Font : Object { public Font(string name) { this.name = name; } }
     public class Material : Object { public Material(string name) { this.name = name; } }
+    public class RuntimeAnimatorController : Object { public RuntimeAnimatorController(string name) { this.name = name; } }
+
+    /// <summary>Keeps its controller and the triggers set on it (no animation is played).</summary>
+    public class Animator : Behaviour {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public string lastTrigger { get; private set; }
+        public void SetTrigger(string name) => lastTrigger = name;
+    }
+
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public sealed class AudioClip : Object {

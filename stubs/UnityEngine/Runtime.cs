@@ -92,7 +92,10 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
-    public sealed class TextAreaAttribute : PropertyAttribute { }
+    public sealed class TextAreaAttribute : PropertyAttribute {
+        public TextAreaAttribute() { }
+        public TextAreaAttribute(int minLines, int maxLines) { }
+    }
     public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }

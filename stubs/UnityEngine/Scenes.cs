@@ -13,6 +13,10 @@ namespace UnityEngine.SceneManagement {
         public int handle { get; }
         public string name => Engine.sceneNames.TryGetValue(handle, out var n) ? n : "";
         public bool isLoaded => Engine.loadedScenes.Contains(handle);
+        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
+        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
+        public override bool Equals(object o) => o is Scene s && s.handle == handle;
+        public override int GetHashCode() => handle;
         public GameObject[] GetRootGameObjects() {
             var h = handle;
             return Engine.LiveObjects().Where(o => o.transform.parent == null && o.sceneHandle == h).ToArray();
@@ -24,6 +28,7 @@ namespace UnityEngine.SceneManagement {
         public static event Action<Scene> sceneUnloaded;
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
         internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
+        internal static void Reset() { sceneLoaded = null; sceneUnloaded = null; }
         public static Scene GetActiveScene() => new Scene(Engine.activeScene);
         public static int sceneCount => Engine.loadedScenes.Count(h => h != Engine.DontDestroyScene);
         public static Scene GetSceneAt(int index) => new Scene(Engine.loadedScenes.Where(h => h != Engine.DontDestroyScene).ElementAt(index));
