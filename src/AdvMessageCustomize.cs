@@ -60,6 +60,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         // Commands are registered in Awake, so _executer must be assigned in the inspector. The
         // checks above only log, and a missing executer then throws here.
         _executer.commandMap["Message"] = _MessageCommand;
+        _executer.commandMap["Default"] = _MessageCommand;
         _executer.commandMap["r"] = _NewLineCommand;
         _executer.commandMap["l"] = _NextWaitCommand;
         _executer.commandMap["p"] = _NextPageWaitCommand;

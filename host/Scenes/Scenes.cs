@@ -100,9 +100,15 @@ static partial class Scenes {
         Make.Add<TitleControl>("TitleControl", canvas).Set("_firstSelectButton", start);
     }
 
-    static void BuildScenario() => Canvas();
+    static void BuildScenario() {
+        var executer = BuildAdv(Canvas());
+        Make.Add<ScenarioSceneInitlizer>("ScenarioSceneInitlizer").Set("_advExecuter", executer);
+    }
 
-    static void BuildTest() => Canvas();
+    static void BuildTest() {
+        var executer = BuildAdv(Canvas());
+        Make.Add<TestInitialize>("TestInitialize").Set("_advExecuter", executer);
+    }
 
     static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();
 }

@@ -39,7 +39,7 @@ namespace UniRx.Async {
                 } catch (Exception e) { done.TrySetException(e); }
                 return false;
             });
-            return new UniTask(done.Task);
+            return new UniTask(Engine.Own(done.Task));
         }
     }
 
@@ -64,28 +64,40 @@ namespace UniRx.Async {
     public struct UniTaskMethodBuilder {
         AsyncTaskMethodBuilder _inner;
         public static UniTaskMethodBuilder Create() => new UniTaskMethodBuilder { _inner = AsyncTaskMethodBuilder.Create() };
-        public UniTask Task => new UniTask(_inner.Task);
+        public UniTask Task => new UniTask(Engine.Own(_inner.Task));
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => _inner.Start(ref stateMachine);
         public void SetStateMachine(IAsyncStateMachine stateMachine) => _inner.SetStateMachine(stateMachine);
         public void SetResult() => _inner.SetResult();
         public void SetException(Exception exception) => _inner.SetException(exception);
         public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine => _inner.AwaitOnCompleted(ref awaiter, ref stateMachine);
+            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine {
+            _inner.AwaitOnCompleted(ref awaiter, ref stateMachine);
+            Engine.AwaitingOutside(awaiter);
+        }
         public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine => _inner.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
+            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine {
+            _inner.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
+            Engine.AwaitingOutside(awaiter);
+        }
     }
 
     public struct UniTaskMethodBuilder<T> {
         AsyncTaskMethodBuilder<T> _inner;
         public static UniTaskMethodBuilder<T> Create() => new UniTaskMethodBuilder<T> { _inner = AsyncTaskMethodBuilder<T>.Create() };
-        public UniTask<T> Task => new UniTask<T>(_inner.Task);
+        public UniTask<T> Task => new UniTask<T>((Task<T>)Engine.Own(_inner.Task));
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => _inner.Start(ref stateMachine);
         public void SetStateMachine(IAsyncStateMachine stateMachine) => _inner.SetStateMachine(stateMachine);
         public void SetResult(T result) => _inner.SetResult(result);
         public void SetException(Exception exception) => _inner.SetException(exception);
         public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine => _inner.AwaitOnCompleted(ref awaiter, ref stateMachine);
+            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine {
+            _inner.AwaitOnCompleted(ref awaiter, ref stateMachine);
+            Engine.AwaitingOutside(awaiter);
+        }
         public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine => _inner.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
+            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine {
+            _inner.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
+            Engine.AwaitingOutside(awaiter);
+        }
     }
 }

@@ -4,6 +4,11 @@ namespace UnityEngine {
     public class Sprite : Object { public Sprite(string name) { this.name = name; } }
     public class Font : Object { public Font(string name) { this.name = name; } }
     public class Material : Object { public Material(string name) { this.name = name; } }
+    public class SpriteRenderer : Behaviour {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
     public class RuntimeAnimatorController : Object { public RuntimeAnimatorController(string name) { this.name = name; } }
 
     /// <summary>Keeps its controller and the triggers set on it (no animation is played).</summary>

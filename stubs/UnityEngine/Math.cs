@@ -91,6 +91,7 @@ namespace UnityEngine {
         public static int FloorToInt(float v) => (int)Math.Floor(v);
         public static float Ceil(float v) => (float)Math.Ceiling(v);
         public static float Abs(float v) => Math.Abs(v);
+        public static int Min(int a, int b) => Math.Min(a, b);
     }
 
     public static class Random {

@@ -6,7 +6,12 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
     public class Object {
-        public string name { get; set; } = "";
+        string _name = "";
+        /// <summary>A component's name is its GameObject's.</summary>
+        public string name {
+            get => this is Component c && c.gameObject is GameObject go ? go.name : _name;
+            set { if (this is Component c && c.gameObject is GameObject go) go.name = value; else _name = value; }
+        }
         internal bool destroyed;
         internal bool destroyQueued;
 
@@ -75,7 +80,6 @@ namespace UnityEngine {
         public Component AddComponent(Type type) {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             Engine.ComponentAdded(c);
             return c;

@@ -76,7 +76,7 @@ namespace UnityEngine.AddressableAssets {
             var name = address.StartsWith(ScenePrefix) && address.EndsWith(SceneSuffix)
                 ? address.Substring(ScenePrefix.Length, address.Length - ScenePrefix.Length - SceneSuffix.Length) : address;
             var load = Engine.QueueLoad(name, mode == SceneManagement.LoadSceneMode.Additive);
-            return new AsyncOperationHandle<SceneInstance>(load.ContinueWith(t => new SceneInstance(t.Result), TaskContinuationOptions.ExecuteSynchronously));
+            return new AsyncOperationHandle<SceneInstance>((Task<SceneInstance>)Engine.Own(load.ContinueWith(t => new SceneInstance(t.Result), TaskContinuationOptions.ExecuteSynchronously)));
         }
     }
 }
