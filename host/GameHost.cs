@@ -46,7 +46,7 @@ public class GameHost {
         var arg = words.Length > 1 ? string.Join(" ", words.Skip(1)) : "";
         switch (words[0]) {
             case "wait": Engine.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture)); break;
-            case "click": Click(arg); break;
+            case "click": Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1); break;
             case "mouse": Mouse(arg); break;
             case "select": WithObject(arg, go => EventSystem.current?.SetSelectedGameObject(go)); Engine.RunFrame(); break;
             case "pick": WithObject(words[1], go => go.GetComponent<Dropdown>().value = int.Parse(words[2])); Engine.RunFrame(); break;
@@ -62,14 +62,14 @@ public class GameHost {
         if (Application.isQuitting) quit = true;
     }
 
-    void WithObject(string name, Action<GameObject> action) {
-        var go = GameObject.Find(name);
+    void WithObject(string name, Action<GameObject> action, int index = 1) {
+        var go = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).Skip(index - 1).FirstOrDefault();
         if (go == null) _output.WriteLine("no active object named " + name);
         else action(go);
     }
 
-    /// <summary>A left click on that object: pointer down that frame, then its click handlers.</summary>
-    void Click(string name) => WithObject(name, go => {
+    /// <summary>A left click on that object (the index-th of that name): pointer down that frame, then its click handlers.</summary>
+    void Click(string name, int index) => WithObject(name, go => {
         Input.SetMouseButton(0, true);
         var data = new PointerEventData(EventSystem.current);
         if (go.GetComponent<Selectable>() is Selectable s && s.IsInteractable()) EventSystem.current?.SetSelectedGameObject(go);
@@ -78,7 +78,7 @@ public class GameHost {
         Engine.RunFrame();
         Input.SetMouseButton(0, false);
         Engine.RunFrame();
-    });
+    }, index);
 
     void Mouse(string how) {
         if (how != "up") { Input.SetMouseButton(0, true); Engine.RunFrame(); }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UniRx.Async;
-using UniRx.Async.Triggers;
 using UniRx;
 using System.Linq;
 using Sigh;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using DG.Tweening;
 using UniRx.Async;
-using UniRx.Async.Triggers;
 using UniRx;
 using UniRx.Triggers;
 using Sigh;

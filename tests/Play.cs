@@ -44,6 +44,18 @@ public sealed class Play : IDisposable {
         return play.Run("wait 5", "click StartButton", "wait 2.5");
     }
 
+    /// <summary>Writes a WAV file of that many seconds as an asset of the bundle folder.</summary>
+    public static void WriteBundleClip(string dataPath, string bundle, string name, float seconds) {
+        var folder = Path.Combine(dataPath, "StreamingAssets", bundle);
+        Directory.CreateDirectory(folder);
+        const int rate = 8000;
+        var data = (int)(rate * seconds) * 2;
+        using var w = new BinaryWriter(File.Create(Path.Combine(folder, name + ".wav")));
+        w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
+        w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+        w.Write("data".ToCharArray()); w.Write(data); w.Write(new byte[data]);
+    }
+
     /// <summary>The text of the first message window.</summary>
     public static string message => UnityEngine.Object.FindObjectsOfType<ADVText>().FirstOrDefault()?.textUI.text;
 

@@ -59,6 +59,11 @@ namespace UniRx {
             if (IsDisposed) item.Dispose();
             else _items.Add(item);
         }
+        public bool Remove(IDisposable item) {
+            if (!_items.Remove(item)) return false;
+            item.Dispose();
+            return true;
+        }
         public void Clear() {
             var items = _items.ToArray();
             _items.Clear();

@@ -14,8 +14,8 @@ namespace UnityEngine {
     /// <summary>Keeps its controller and the triggers set on it (no animation is played).</summary>
     public class Animator : Behaviour {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public string lastTrigger { get; private set; }
-        public void SetTrigger(string name) => lastTrigger = name;
+        public System.Collections.Generic.List<string> triggers { get; } = new System.Collections.Generic.List<string>();
+        public void SetTrigger(string name) => triggers.Add(name);
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -60,5 +60,27 @@ namespace UnityEngine {
         }
 
         void OnDestroy() => Stop();
+    }
+}
+
+namespace UnityEngine {
+    /// <summary>An asset bundle: a folder whose audio clips are WAV files named after the asset.</summary>
+    public sealed class AssetBundle : Object {
+        string _folder;
+
+        public static AssetBundle LoadFromFile(string path) =>
+            System.IO.Directory.Exists(path) ? new AssetBundle { _folder = path, name = System.IO.Path.GetFileName(path) } : null;
+
+        public T LoadAsset<T>(string name) where T : Object {
+            var file = System.IO.Path.Combine(_folder, name + ".wav");
+            if (typeof(T) != typeof(AudioClip) || !System.IO.File.Exists(file)) return null;
+            // The clip's length is its data size over the byte rate of the WAV header.
+            var bytes = System.IO.File.ReadAllBytes(file);
+            var byteRate = System.BitConverter.ToInt32(bytes, 28);
+            var dataSize = System.BitConverter.ToInt32(bytes, 40);
+            var frequency = System.BitConverter.ToInt32(bytes, 24);
+            var channels = System.BitConverter.ToInt16(bytes, 22);
+            return AudioClip.Create(name, (int)((long)dataSize * frequency / byteRate), channels, frequency, false) as T;
+        }
     }
 }
