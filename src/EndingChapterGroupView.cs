@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Telephone.ChapterHistory.Model;
 using Telephone.ChapterHistory.View;
+using IChapterGroup = Telephone.ChapterHistory.View.IChapterGroup;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Telephone.ChapterHistory.Model;
-using Telephone.ChapterHistory.Service;
+using IChapterGroup = Telephone.ChapterHistory.View.IChapterGroup;
 using Telephone.ChapterHistory.View;
 using UniRx;
 using UnityEngine;

@@ -9,7 +9,7 @@ using UnityEngine;
 public static class SaveManager
 {
 	private const string FileName = "save.json";
-	private static readonly JsonSerializerOptions _options = new JsonSerializerOptions { IncludeFields = true };
+	private static readonly JsonSerializerOptions _options = new JsonSerializerOptions { IncludeFields = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 	private static string _filePath = null;
 	private static SaveData _data = new SaveData();
 

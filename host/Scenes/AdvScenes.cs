@@ -61,9 +61,11 @@ static partial class Scenes {
             .Set("_buttonPrefab", buttonPrefab.GetComponent<AdvButtonObject>());
         adv.AddComponent<AdvAudioCustomize>().Set("_executer", executer)
             .Set("_audioClipList", new[] { Make.Clip("bgm_office", 60), Make.Clip("se_phone_ring", 2) });
-        adv.AddComponent<AdvSystemCustomize>().Set("_executer", executer).Set("_registry", registry);
+        var system = adv.AddComponent<AdvSystemCustomize>().Set("_executer", executer).Set("_registry", registry);
         adv.AddComponent<AdvMessageCustomize>().Set("_executer", executer).Set("_registry", registry)
             .Set("_objectParent", messageLayer.transform).Set("_prefabList", new[] { MessageWindowPrefab("window"), MessageWindowPrefab("monologue") });
+
+        BuildWork(canvas, layers, adv, executer, registry, system);
 
         var skip = Make.Button("SkipButton", canvas, "Skip");
         skip.gameObject.AddComponent<AdvAutoButton>().Set("_executer", executer).Set("_colorTarget", skip.targetGraphic)

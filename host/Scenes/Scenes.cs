@@ -39,6 +39,7 @@ static partial class Scenes {
         Make.Add<SaveInspector>("SaveInspector").Set("_saveKey", "TelephoneProjectSave");
         Make.Add<ScenarioHierarchy>("ScenarioHierarchy").Set("_basePath", "Scenario/");
         Make.Add<RewiredControllerConectionManager>("RewiredControllerConectionManager");
+        Make.Add<SteamAchievement>("SteamAchievement");
         Make.Add<UISelectManager>("UISelectManager");
         Make.Add<AudioManager>("AudioManager").Set("_clipList", new[] { Make.Clip("audio_12905", 120) });
         var fader = Make.Node("FaderCanvas");
@@ -106,8 +107,14 @@ static partial class Scenes {
     }
 
     static void BuildTest() {
-        var executer = BuildAdv(Canvas());
+        var canvas = Canvas();
+        var executer = BuildAdv(canvas);
         Make.Add<TestInitialize>("TestInitialize").Set("_advExecuter", executer);
+        var tester = Make.Add<Dropdown>("AchievementDropdown", canvas).gameObject.AddComponent<AchievementTester>();
+        tester.Set("_achievementDropdown", tester.GetComponent<Dropdown>());
+        Make.Button("UnlockAchievementButton", canvas, "Unlock").onClick.AddListener(tester.UnlockCurrentAchievement);
+        Make.Button("ClearAchievementButton", canvas, "Clear").onClick.AddListener(tester.ClearAchevementCurrentAchievement);
+        Make.Button("ClearAllAchievementsButton", canvas, "Clear all").onClick.AddListener(tester.ClearAllAchevementCurrentAchievement);
     }
 
     static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();

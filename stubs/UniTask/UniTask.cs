@@ -14,6 +14,7 @@ namespace UniRx.Async {
         public UniTask(Task task) { _task = task; }
         internal Task task => _task ?? Task.CompletedTask;
         public TaskAwaiter GetAwaiter() => task.GetAwaiter();
+        public bool IsCompleted => task.IsCompleted;
         public static UniTask CompletedTask => default;
 
         /// <summary>Waits this many milliseconds of game time (scaled unless ignoreTimeScale).</summary>
