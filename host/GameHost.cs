@@ -63,7 +63,10 @@ public class GameHost {
     }
 
     void WithObject(string name, Action<GameObject> action, int index = 1) {
-        var go = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).Skip(index - 1).FirstOrDefault();
+        var parts = name.Split('/');
+        var go = UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Where(g => g.name == parts[^1] && (parts.Length == 1 || g.transform.parent != null && g.transform.parent.name == parts[0]))
+            .Skip(index - 1).FirstOrDefault();
         if (go == null) _output.WriteLine("no active object named " + name);
         else action(go);
     }
@@ -96,7 +99,7 @@ public class GameHost {
     void Print(GameObject go, string parentPath) {
         if (!go.activeInHierarchy) return;
         var path = parentPath + "/" + go.name;
-        var parts = go.GetComponents<Behaviour>().Where(b => b.enabled).Select(Describe).Where(d => d != null).ToList();
+        var parts = go.GetComponents<Behaviour>().Where(b => b.enabled && !(b is Graphic g && g.color.a <= 0)).Select(Describe).Where(d => d != null).ToList();
         if (EventSystem.current && EventSystem.current.currentSelectedGameObject == go) parts.Add("[selected]");
         if (parts.Count > 0) _output.WriteLine(path + " " + string.Join(" ", parts));
         foreach (Transform child in go.transform) Print(child.gameObject, path);

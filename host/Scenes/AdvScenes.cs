@@ -2,7 +2,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-static partial class Scenes {
+public static partial class Scenes {
     /// <summary>A message window prefab: back image, typewriter text, alpha hide tween.</summary>
     static TextAreaExecuter MessageWindowPrefab(string name) {
         var window = Engine.Prefab(name, typeof(RectTransform));

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-static partial class Scenes {
+public static partial class Scenes {
     public const string Boot = "Boot", Initializer = "Initialize";
 
     public static void Register() {
@@ -14,6 +14,8 @@ static partial class Scenes {
         Engine.RegisterScene(nameof(SceneType.Title), BuildTitle);
         Engine.RegisterScene(nameof(SceneType.Scenario), BuildScenario);
         Engine.RegisterScene(nameof(SceneType.Test), BuildTest);
+        Engine.RegisterScene(nameof(SceneType.Game), BuildGame);
+        Engine.RegisterScene("ArsWork", BuildArsWork);
     }
 
     static void BuildBoot() {

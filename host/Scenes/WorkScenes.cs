@@ -5,7 +5,7 @@ using Telephone.ChapterHistory.View;
 using UnityEngine;
 using UnityEngine.UI;
 
-static partial class Scenes {
+public static partial class Scenes {
     public static readonly string[] MainChapters = { "day1", "day2", "day3" };
 
     /// <summary>A chapter button: SighUIButton, label, dark layer shown while it is shut.</summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Sigh
@@ -11,6 +12,15 @@ namespace Sigh
 		public static T GetFromClampIndex<T>(this IList<T> list, int index)
 		{
 			return list[Mathf.Clamp(index, 0, list.Count - 1)];
+		}
+
+		/// <summary>
+		/// One element picked at random; the default value when there is none.
+		/// </summary>
+		public static T RandomElement<T>(this IEnumerable<T> source)
+		{
+			var list = source.ToList();
+			return list.Count == 0 ? default : list[Random.Range(0, list.Count)];
 		}
 	}
 }

@@ -3,7 +3,16 @@ namespace UnityEngine {
     /// <summary>A blank asset; scene builders make placeholders by name.</summary>
     public class Sprite : Object { public Sprite(string name) { this.name = name; } }
     public class Font : Object { public Font(string name) { this.name = name; } }
-    public class Material : Object { public Material(string name) { this.name = name; } }
+    public class Shader : Object { public Shader(string name) { this.name = name; } }
+
+    /// <summary>A material keeps its shader and the values set on it.</summary>
+    public class Material : Object {
+        readonly System.Collections.Generic.Dictionary<string, object> _values = new System.Collections.Generic.Dictionary<string, object>();
+        public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : ""; }
+        public Shader shader { get; }
+        public void SetColor(string property, Color value) => _values[property] = value;
+        public void SetFloat(string property, float value) => _values[property] = value;
+    }
     public class SpriteRenderer : Behaviour {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;

@@ -91,6 +91,8 @@ namespace UnityEngine {
         public static int FloorToInt(float v) => (int)Math.Floor(v);
         public static float Ceil(float v) => (float)Math.Ceiling(v);
         public static float Abs(float v) => Math.Abs(v);
+        public const float Rad2Deg = (float)(180 / Math.PI);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static int Min(int a, int b) => Math.Min(a, b);
     }
 
