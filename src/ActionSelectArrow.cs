@@ -104,6 +104,8 @@ public class ActionSelectArrow : MonoBehaviour
     // _textAreaがアクティブになっていなければ、アクティベーションを行う
     private void _TextAreaFocus()
     {
+        // An answered area unfocuses itself, so it is forgotten here and focused again when it reopens.
+        if (_focusGhostTextArea && _focusGhostTextArea.dissapiering) _focusGhostTextArea = null;
         var selectingTextArea = _GetSelectingTextArea();
 
         if (!selectingTextArea) return;

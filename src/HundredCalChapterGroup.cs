@@ -28,7 +28,7 @@ public class HundredCalChapterGroup : ChapterGroup
     [SerializeField]
     private List<HundredCallSelectableChapterView> _carpeChapterViewList = new List<HundredCallSelectableChapterView>();
 
-    private IEnumerable<HundredCallSelectableChapterView> _allChapterViewList => _mainChapterViewList;
+    private IEnumerable<HundredCallSelectableChapterView> _allChapterViewList => _mainChapterViewList.Concat(_carpeChapterViewList);
 
     private CompositeDisposable _disposable { get; } = new CompositeDisposable();
 

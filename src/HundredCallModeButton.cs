@@ -1,7 +1,6 @@
 using UniRx;
 using UniRx.Async;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 /// <summary>

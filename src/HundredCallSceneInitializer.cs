@@ -1,4 +1,3 @@
-using TMPro;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;

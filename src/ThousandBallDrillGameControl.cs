@@ -1,5 +1,4 @@
 using System.Linq;
-using TMPro;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;

@@ -30,9 +30,9 @@ public sealed class Play : IDisposable {
 
     /// <summary>Writes a scenario file where ScenarioHierarchy reads it.</summary>
     public static void WriteScenario(string dataPath, string language, string name, string text) {
-        var folder = Path.Combine(dataPath, "StreamingAssets", "Scenario", language);
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, name + ".txt"), text);
+        var file = Path.Combine(dataPath, "StreamingAssets", "Scenario", language, name + ".txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, text);
     }
 
     /// <summary>What the screen command prints now.</summary>

@@ -56,8 +56,8 @@ public static partial class Scenes {
     }
 
     /// <summary>The work game: operator, bubbles, banners, the gamepad arrow and the game control.</summary>
-    static T BuildWorkGame<T>() where T : ConnectGameControl {
-        var canvas = Canvas();
+    static T BuildWorkGame<T>(out GameObject canvas) where T : ConnectGameControl {
+        canvas = Canvas();
         var operatorImage = Make.Image("Operator", canvas, "operator_idle");
         var bubbles = Make.Node("Bubbles", canvas);
         var dissolve = new Material(new Shader("dissolve"));
@@ -83,12 +83,12 @@ public static partial class Scenes {
     }
 
     static void BuildGame() {
-        var control = BuildWorkGame<ConnectGameControl>();
+        var control = BuildWorkGame<ConnectGameControl>(out _);
         control.gameObject.AddComponent<GameSceneInitializer>().Set("_connectGameControl", control);
     }
 
     static void BuildArsWork() {
-        var control = BuildWorkGame<ArsWorkGameControl>();
+        var control = BuildWorkGame<ArsWorkGameControl>(out _);
         control.gameObject.AddComponent<ArsWorkSceneInitializer>().Set("_connectGameControl", control);
     }
 }

@@ -16,6 +16,7 @@ public static partial class Scenes {
         Engine.RegisterScene(nameof(SceneType.Test), BuildTest);
         Engine.RegisterScene(nameof(SceneType.Game), BuildGame);
         Engine.RegisterScene("ArsWork", BuildArsWork);
+        Engine.RegisterScene(nameof(SceneType.ThousandBallDrill), BuildThousandBallDrill);
     }
 
     static void BuildBoot() {
@@ -39,7 +40,7 @@ public static partial class Scenes {
             .Set("_warningText", warning);
 
         Make.Add<SaveInspector>("SaveInspector").Set("_saveKey", "TelephoneProjectSave");
-        Make.Add<ScenarioHierarchy>("ScenarioHierarchy").Set("_basePath", "Scenario/");
+        Make.Add<ScenarioHierarchy>("ScenarioHierarchy").Set("_basePath", "Scenario/").Set("_nextWorkDifficulty", Difficulty(2, 8, 0, 3));
         Make.Add<RewiredControllerConectionManager>("RewiredControllerConectionManager");
         Make.Add<SteamAchievement>("SteamAchievement");
         Make.Add<UISelectManager>("UISelectManager");
@@ -74,6 +75,9 @@ public static partial class Scenes {
         startLabel.AddComponent<TextLineSpacingLocalization>().Set("_lineSpacingList", new List<float> { 1.2f, 1f, 1.1f });
         Make.Button<SighUIButton>("ScenarioButton", menu, "Prologue").gameObject.AddComponent<ScenarioStartButton>().Set("_startScenarioName", "day1");
         var staffRollButton = Make.Button<SighUIButton>("StaffRollButton", menu, "Staff");
+        var hundred = Make.Button<SighUIButton>("HundredCallButton", menu, "100 calls");
+        hundred.gameObject.AddComponent<HundredCallModeButton>().Set("_introScenario", "hundred_intro")
+            .Set("_buttonText", hundred.GetComponentInChildren<Text>()).Set("_releasedColor", new Color(1, 0.8f, 0.2f));
         Make.Button<SighUIButton>("TestButton", menu, "Test").gameObject.AddComponent<SceneChangeButton>().Set("_toScene", SceneType.Test);
         Make.Button<SighUIButton>("DeleteSaveButton", menu, "Delete save").gameObject.AddComponent<SaveDataDeleteButton>();
         Make.Button<SighUIButton>("ExitButton", menu, "Exit").gameObject.AddComponent<ApplicationExitButton>();

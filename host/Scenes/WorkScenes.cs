@@ -66,12 +66,61 @@ public static partial class Scenes {
             .Set("_sideChapterList", new[] { side }).Set("_endingChapterGroupView", endingGroup)
             .Set("_backChapterConfirmationPrefab", YesNoDialogPrefab()).Set("_returnButton", returnButton);
 
+        var hundred = HundredCallGroup(historyObject);
         var history = historyObject.AddComponent<ChapterHistoryView>()
-            .Set("_chapterGroupList", new ChapterGroup[] { mainObject.GetComponent<MainChapterGroup>() })
+            .Set("_chapterGroupList", new ChapterGroup[] { mainObject.GetComponent<MainChapterGroup>(), hundred })
             .Set("_chapterGroupDropdown", dropdown).Set("_returnButton", returnButton);
         history.enabled = false;
         foreach (Transform child in historyObject.transform) child.gameObject.SetActive(false);
         return history;
+    }
+
+    /// <summary>The hundred-call chapters a score opens: (name, needed progress, needed correct answers).</summary>
+    public static readonly (string name, int progress, int correct)[] HundredChapters = { ("hc_1", 0, 0), ("hc_2", 5, 0), ("hc_3", 9, 8) },
+        CarpeChapters = { ("carpe_1", 3, 2) };
+
+    static HundredCalChapterGroup HundredCallGroup(GameObject historyObject) {
+        var groupObject = Make.Node("HundredGroup", historyObject);
+        var scrollObject = Make.Node("HundredScroll", groupObject);
+        ((RectTransform)scrollObject.transform).sizeDelta = new Vector2(1600, 600);
+        var content = Make.Node("HundredContent", scrollObject);
+        ((RectTransform)content.transform).sizeDelta = new Vector2(2400, 600);
+        var scroll = scrollObject.AddComponent<ScrollRect>();
+        scroll.content = (RectTransform)content.transform;
+        scroll.viewport = (RectTransform)scrollObject.transform;
+        HundredCallSelectableChapterView View((string name, int progress, int correct) chapter, int i, int y) {
+            var view = ChapterView<HundredCallSelectableChapterView>(chapter.name, content, new Chapter(chapter.name))
+                .Set("_needProgressScore", chapter.progress).Set("_needCorrectScore", chapter.correct);
+            view.transform.localPosition = new Vector3(-1000 + i * 800, y);
+            view.enabled = false;
+            return view;
+        }
+        return groupObject.AddComponent<HundredCalChapterGroup>().Set("_chapterGroupType", ChapterGroupType.HundredCall)
+            .Set("_mainScenarioFolder", "HundredCall/").Set("_carpeScenarioFolder", "HundredCall/").Set("_scrollRect", scroll)
+            .Set("_mainChapterViewList", HundredChapters.Select((c, i) => View(c, i, 100)).ToList())
+            .Set("_carpeChapterViewList", CarpeChapters.Select((c, i) => View(c, i, -100)).ToList());
+    }
+
+    /// <summary>The hundred-call mode: the work game with lives, progress and the chapter history.</summary>
+    static void BuildThousandBallDrill() {
+        var control = BuildWorkGame<ThousandBallDrillGameControl>(out var canvas);
+        var lives = Make.Node("Lives", canvas);
+        for (var i = 0; i < 3; i++)
+            Make.Image("Life" + (i + 1), lives, "life_on").gameObject.AddComponent<LifeIconItem>()
+                .Set("_enableSprite", new Sprite("life_on")).Set("_disableSprite", new Sprite("life_off"));
+        var lifeUI = lives.AddComponent<LifeUIControl>().Set("_lifeIconParent", lives.transform);
+        var progress = Make.Text("Progress", canvas, "0").gameObject.AddComponent<ProgressUI>();
+        control.Set("_lifeUI", lifeUI).Set("_progressUI", progress)
+            .Set("_minWorkDifficulty", Difficulty(1, 10, 2, 3)).Set("_maxWorkDifficulty", Difficulty(3, 5, 0.5f, 1));
+        control.gameObject.AddComponent<HundredCallSceneInitializer>().Set("_connectGameControl", control).Set("_chapterHistory", ChapterHistory(canvas));
+    }
+
+    /// <summary>A work difficulty as scene data holds it.</summary>
+    public static WorkDifficulty Difficulty(int maxCallCount, float overTime, float waitMin, float waitMax) {
+        var difficulty = new WorkDifficulty { maxCallCount = maxCallCount, overTime = overTime };
+        difficulty.viewWaitRange.min = waitMin;
+        difficulty.viewWaitRange.max = waitMax;
+        return difficulty;
     }
 
     /// <summary>A result paper with its rank stamp.</summary>

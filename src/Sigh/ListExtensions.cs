@@ -15,6 +15,22 @@ namespace Sigh
 		}
 
 		/// <summary>
+		/// A new list of the same elements in random order.
+		/// </summary>
+		public static List<T> Shuffle<T>(this List<T> source)
+		{
+			var list = source.ToList();
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = Random.Range(0, i + 1);
+				var swap = list[i];
+				list[i] = list[j];
+				list[j] = swap;
+			}
+			return list;
+		}
+
+		/// <summary>
 		/// One element picked at random; the default value when there is none.
 		/// </summary>
 		public static T RandomElement<T>(this IEnumerable<T> source)
