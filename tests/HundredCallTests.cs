@@ -42,9 +42,9 @@ public class HundredCallTests {
         var lives = Object.FindObjectOfType<LifeUIControl>();
         Assert.Equal(3, lives.currentLife);
 
-        for (var guard = 0; control.progressCount == 0 && guard < 100; guard++) play.Run("wait 0.25");
-        var bubble = control.activegGostTextArea.Single();
-        play.Run("wait 2", $"click {bubble.name}/Disconnect");
+        for (var guard = 0; WorkGameTests.OpenCalls().Length == 0 && guard < 100; guard++) play.Run("wait 0.25");
+        var (bubble, answer) = WorkGameTests.OpenCalls().Single();
+        play.Run($"click {bubble.name}/{WorkGameTests.ButtonFor(WorkGameTests.WrongFor(answer))}");
         Assert.Equal(2, lives.currentLife);
         Assert.Equal(new[] { "life_on", "life_on", "life_off" }, lives.GetComponentsInChildren<Image>().Select(i => i.sprite.name));
 

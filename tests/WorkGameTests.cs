@@ -13,15 +13,17 @@ public class WorkGameTests {
         return play.Run("wait 5", "click StartButton", "wait 2");
     }
 
-    static ConnectGameControl Control => Object.FindObjectOfType<ConnectGameControl>();
+    internal static ConnectGameControl Control => Object.FindObjectOfType<ConnectGameControl>();
 
     /// <summary>The open bubbles whose text has started, with the answer their call needs.</summary>
-    static (GhostTextArea bubble, CallSelectType answer)[] OpenCalls() => Control.activegGostTextArea
+    internal static (GhostTextArea bubble, CallSelectType answer)[] OpenCalls() => Control.activegGostTextArea
         .Where(b => !b.dissapiering && b.GetComponentInChildren<UnityEngine.UI.Text>().text.Length > 3)
         .Select(b => (b, Scenes.Calls.SelectMany(day => day).First(c => c.text[1].StartsWith(b.GetComponentInChildren<UnityEngine.UI.Text>().text.TrimEnd('\n').Split('\n')[0])).answer))
         .ToArray();
 
-    static string ButtonFor(CallSelectType answer) => Scenes.AnswerButtons[(int)answer];
+    internal static CallSelectType WrongFor(CallSelectType answer) => answer == CallSelectType.Police_1 ? CallSelectType.Guide_2 : CallSelectType.Police_1;
+
+    internal static string ButtonFor(CallSelectType answer) => Scenes.AnswerButtons[(int)answer];
 
     [Fact]
     public void CallsAnsweredByClickCountMissesAndReturnToScenario() {
@@ -31,7 +33,7 @@ public class WorkGameTests {
         for (var guard = 0; answered < 3 && guard < 200; guard++) {
             play.Run("wait 0.25");
             foreach (var (bubble, answer) in OpenCalls()) {
-                var choice = answered == 0 ? (answer == CallSelectType.Police_1 ? CallSelectType.Guide_2 : CallSelectType.Police_1) : answer;
+                var choice = answered == 0 ? WrongFor(answer) : answer;
                 play.Run($"click {bubble.name}/{ButtonFor(choice)}");
                 answered++;
             }
