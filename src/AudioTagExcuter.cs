@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.UI;
-using UnityAsync;
 
 /// <summary>
 /// Registers the BGMPlay and SEPlay script tags with the TyranoExecuter and owns the subscriptions

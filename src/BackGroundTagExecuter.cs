@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.UI;
-using UnityAsync;
 using DG.Tweening;
 
 /// <summary>

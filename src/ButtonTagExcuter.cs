@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.UI;
-using UnityAsync;
 
 /// <summary>
 /// Registers SetButton, which places a named image button, and WaitButtonPush, which pauses until

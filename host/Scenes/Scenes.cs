@@ -17,6 +17,7 @@ public static partial class Scenes {
         Engine.RegisterScene(nameof(SceneType.Game), BuildGame);
         Engine.RegisterScene("ArsWork", BuildArsWork);
         Engine.RegisterScene(nameof(SceneType.ThousandBallDrill), BuildThousandBallDrill);
+        Engine.RegisterScene(nameof(SceneType.Tutorial), BuildTutorial);
     }
 
     static void BuildBoot() {
