@@ -44,6 +44,8 @@ public static partial class Scenes {
         Make.Add<ScenarioHierarchy>("ScenarioHierarchy").Set("_basePath", "Scenario/").Set("_nextWorkDifficulty", Difficulty(2, 8, 0, 3));
         Make.Add<RewiredControllerConectionManager>("RewiredControllerConectionManager");
         Make.Add<SteamAchievement>("SteamAchievement");
+        Make.Add<ControllerConnectManager>("ControllerConnectManager");
+        Make.Add<WindowAdjuster>("WindowAdjuster").Set("_aspectRate", new Vector2(16, 9));
         Make.Add<UISelectManager>("UISelectManager");
         Make.Add<AudioManager>("AudioManager").Set("_clipList", new[] { Make.Clip("audio_12905", 120) });
         var fader = Make.Node("FaderCanvas");
@@ -105,6 +107,10 @@ public static partial class Scenes {
         skip.gameObject.SetActive(false);
         staffRollButton.gameObject.AddComponent<ViewStaffRollButton>().Set("_staffRollScroller", scroller);
 
+        OptionWindow(canvas, menu);
+        foreach (var button in menu.GetComponentsInChildren<SighUIButton>(true)) MenuReactions(button);
+        for (var i = 0; i < menu.transform.childCount; i++) menu.transform.GetChild(i).localPosition = new Vector3(0, -60 * i);
+        TitleEffects(canvas, start);
         Make.Add<TitleControl>("TitleControl", canvas).Set("_firstSelectButton", start);
     }
 
@@ -117,6 +123,7 @@ public static partial class Scenes {
         var canvas = Canvas();
         var executer = BuildAdv(canvas);
         Make.Add<TestInitialize>("TestInitialize").Set("_advExecuter", executer);
+        Make.Add<DebugInspector>("DebugInspector").Set("_timeScale", 2f);
         var tester = Make.Add<Dropdown>("AchievementDropdown", canvas).gameObject.AddComponent<AchievementTester>();
         tester.Set("_achievementDropdown", tester.GetComponent<Dropdown>());
         Make.Button("UnlockAchievementButton", canvas, "Unlock").onClick.AddListener(tester.UnlockCurrentAchievement);

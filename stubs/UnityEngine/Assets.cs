@@ -18,6 +18,12 @@ namespace UnityEngine {
         public Color color { get; set; } = Color.white;
     }
 
+    /// <summary>Keeps its projection settings (nothing is rendered).</summary>
+    public class Camera : Behaviour {
+        public float orthographicSize { get; set; } = 5;
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+    }
+
     public class RuntimeAnimatorController : Object { public RuntimeAnimatorController(string name) { this.name = name; } }
 
     /// <summary>Keeps its controller and the triggers set on it (no animation is played).</summary>

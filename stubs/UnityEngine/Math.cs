@@ -76,6 +76,7 @@ namespace UnityEngine {
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Vector2 size => new Vector2(width, height);
         public Vector2 position => new Vector2(x, y);
+        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
         public float xMin => x;
         public float yMin => y;
         public float xMax => x + width;
@@ -92,6 +93,9 @@ namespace UnityEngine {
         public static float Ceil(float v) => (float)Math.Ceiling(v);
         public static float Abs(float v) => Math.Abs(v);
         public const float Rad2Deg = (float)(180 / Math.PI);
+        public const float Deg2Rad = (float)(Math.PI / 180);
+        public static float Sin(float v) => (float)Math.Sin(v);
+        public static float Cos(float v) => (float)Math.Cos(v);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static int Min(int a, int b) => Math.Min(a, b);
     }

@@ -46,6 +46,16 @@ namespace UnityEngine.EventSystems {
         void OnEnable() { if (!current) current = this; }
         void OnDisable() { if (current == this) current = null; }
 
+        /// <summary>The input module: gamepad actions UIUp/UIDown/UILeft/UIRight move, UISubmit submits, UICancel cancels.</summary>
+        void Update() {
+            if (current != this) return;
+            var player = Rewired.ReInput.players.GetPlayer(0);
+            foreach (var (action, dir) in new[] { ("UIUp", MoveDirection.Up), ("UIDown", MoveDirection.Down), ("UILeft", MoveDirection.Left), ("UIRight", MoveDirection.Right) })
+                if (player.GetButtonDown(action)) Execute<IMoveHandler>((h, d) => h.OnMove((AxisEventData)d), new AxisEventData(this) { moveDir = dir });
+            if (player.GetButtonDown("UISubmit")) Execute<ISubmitHandler>((h, d) => h.OnSubmit(d));
+            if (player.GetButtonDown("UICancel")) Execute<ICancelHandler>((h, d) => h.OnCancel(d));
+        }
+
         public void SetSelectedGameObject(GameObject selected) {
             if (currentSelectedGameObject == selected) return;
             var previous = currentSelectedGameObject;
@@ -71,7 +81,20 @@ namespace UnityEngine.UI {
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
         public void SetVerticesDirty() => verticesDirty = true;
-        internal bool verticesDirty;
+        bool verticesDirty = true;
+        /// <summary>The graphic's quad as the mesh effects on its object last left it.</summary>
+        public VertexHelper mesh { get; private set; }
+
+        void LateUpdate() {
+            if (!verticesDirty) return;
+            verticesDirty = false;
+            var vh = new VertexHelper();
+            var r = rectTransform ? rectTransform.rect : new Rect(0, 0, 0, 0);
+            foreach (var corner in new[] { new Vector2(r.xMin, r.yMax), new Vector2(r.xMax, r.yMax), new Vector2(r.xMax, r.yMin), new Vector2(r.xMin, r.yMin) })
+                vh.AddVert(new UIVertex { position = corner, color = color });
+            foreach (var effect in GetComponents<BaseMeshEffect>().Where(e => e.enabled)) effect.ModifyMesh(vh);
+            mesh = vh;
+        }
     }
     public class MaskableGraphic : Graphic { }
     public class Image : MaskableGraphic {
@@ -189,6 +212,7 @@ namespace UnityEngine.UI {
         public void AddVert(UIVertex v) => vertices.Add(v);
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = vertices[i];
         public void SetUIVertex(UIVertex vertex, int i) => vertices[i] = vertex;
+        public UIVertex this[int i] => vertices[i];
     }
     public abstract class BaseMeshEffect : UIBehaviour {
         public abstract void ModifyMesh(VertexHelper vh);
