@@ -13,7 +13,7 @@ namespace DG.Tweening.Core {
 
 namespace DG.Tweening {
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutQuint, OutExpo, InBack, OutBack }
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, OutQuad, OutQuint, OutExpo, InBack, OutBack }
 
     public abstract class Tween {
         internal float duration, delay, elapsed;
@@ -24,7 +24,6 @@ namespace DG.Tweening {
         public TweenCallback onComplete, onKill, onUpdate;
         public bool active { get; private set; } = true;
         public bool IsActive() => active;
-        public bool IsPlaying() => active && playing;
 
         /// <summary>Stops the tween; with complete, it first jumps to its end and calls OnComplete.</summary>
         public void Kill(bool complete = false) {
@@ -69,8 +68,6 @@ namespace DG.Tweening {
                 case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
                 case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1);
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
                 case Ease.OutQuint: return 1 - (float)Math.Pow(1 - t, 5);
                 case Ease.OutExpo: return t >= 1 ? 1 : 1 - (float)Math.Pow(2, -10 * t);
                 case Ease.InBack: return t * t * ((s + 1) * t - s);
@@ -116,7 +113,6 @@ namespace DG.Tweening {
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
     }
 

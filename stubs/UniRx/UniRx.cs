@@ -11,12 +11,10 @@ namespace UniRx {
     public struct Unit : IEquatable<Unit> {
         public static Unit Default => default;
         public bool Equals(Unit other) => true;
-        public override string ToString() => "()";
     }
 
     public class Subject<T> : IObserver<T>, IObservable<T>, IDisposable {
         readonly System.Reactive.Subjects.Subject<T> _inner = new System.Reactive.Subjects.Subject<T>();
-        public bool HasObservers => _inner.HasObservers;
         public void OnNext(T value) => _inner.OnNext(value);
         public void OnError(Exception error) => _inner.OnError(error);
         public void OnCompleted() => _inner.OnCompleted();
@@ -30,20 +28,17 @@ namespace UniRx {
     [Serializable]
     public class ReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable {
         readonly System.Reactive.Subjects.BehaviorSubject<T> _inner;
-        public ReactiveProperty() : this(default) { }
         public ReactiveProperty(T initialValue) { _inner = new System.Reactive.Subjects.BehaviorSubject<T>(initialValue); }
         public T Value {
             get => _inner.Value;
             set { if (!EqualityComparer<T>.Default.Equals(_inner.Value, value)) _inner.OnNext(value); }
         }
-        public void SetValueAndForceNotify(T value) => _inner.OnNext(value);
         public IDisposable Subscribe(IObserver<T> observer) => _inner.Subscribe(observer);
         public void Dispose() => _inner.OnCompleted();
-        public override string ToString() => Value?.ToString();
     }
 
     public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable {
-        readonly ReactiveProperty<T> _property = new ReactiveProperty<T>();
+        readonly ReactiveProperty<T> _property = new ReactiveProperty<T>(default);
         readonly IDisposable _source;
         public ReadOnlyReactiveProperty(IObservable<T> source) { _source = source.Subscribe(new Observer<T>(v => _property.Value = v)); }
         public T Value => _property.Value;
@@ -54,7 +49,6 @@ namespace UniRx {
     public class CompositeDisposable : IDisposable {
         readonly List<IDisposable> _items = new List<IDisposable>();
         public bool IsDisposed { get; private set; }
-        public int Count => _items.Count;
         public void Add(IDisposable item) {
             if (IsDisposed) item.Dispose();
             else _items.Add(item);
@@ -86,16 +80,13 @@ namespace UniRx {
 
     public static class ObservableExtensions {
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) => source.Subscribe(new Observer<T>(onNext));
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => source.Subscribe(new Observer<T>(onNext, onError));
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => source.Subscribe(new Observer<T>(onNext, null, onCompleted));
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) => source.Subscribe(new Observer<T>(onNext, onError, onCompleted));
     }
 
     public static class Observable {
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.Where(source, predicate);
         public static IObservable<TR> Select<T, TR>(this IObservable<T> source, Func<T, TR> selector) => Rx.Select(source, selector);
         public static IObservable<T> First<T>(this IObservable<T> source) => Rx.Take(source, 1);
-        public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => Rx.Skip(source, count);
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Rx.AsObservable(source);
         public static IObservable<T> FromEvent<T>(Action<Action<T>> addHandler, Action<Action<T>> removeHandler) => Rx.FromEvent(addHandler, removeHandler);
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source) => new ReadOnlyReactiveProperty<T>(source);

@@ -32,7 +32,6 @@ namespace UnityEngine {
             var copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             copy.SetActive(source.activeSelf);
             copy.tag = source.tag;
-            copy.layer = source.layer;
             map[source] = copy;
             map[source.transform] = copy.transform;
             for (var t = source.transform.GetType(); t != typeof(Component); t = t.BaseType)

@@ -25,7 +25,6 @@ namespace UnityEngine {
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name + " (" + GetType().Name + ")";
-        public int GetInstanceID() => GetHashCode();
 
         public static void Destroy(Object obj, float t = 0) => Engine.QueueDestroy(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
@@ -67,7 +66,6 @@ namespace UnityEngine {
         public bool activeInHierarchy => !destroyed && _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         internal bool live => !prefab && !transform.root.gameObject.prefab && !destroyed;
 
         public void SetActive(bool value) {

@@ -48,7 +48,6 @@ namespace UnityEngine {
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => FrameSeconds;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
         internal static void Advance() {
@@ -65,7 +64,6 @@ namespace UnityEngine {
         public static Vector2 mouseScrollDelta { get; set; }
         public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
-        public static bool GetMouseButtonUp(int button) => up[button];
         /// <summary>The host presses or releases a mouse button; the down and up states last one frame.</summary>
         public static void SetMouseButton(int button, bool pressed) {
             if (pressed && !held[button]) down[button] = true;
@@ -82,11 +80,9 @@ namespace UnityEngine {
     public static class Screen {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen) {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 

@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement {
         internal Scene(int handle) { this.handle = handle; }
         public int handle { get; }
         public string name => Engine.sceneNames.TryGetValue(handle, out var n) ? n : "";
-        public bool isLoaded => Engine.loadedScenes.Contains(handle);
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
@@ -41,8 +40,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations {
     public struct AsyncOperationHandle<T> {
         internal AsyncOperationHandle(Task<T> task) { Task = task; }
         public Task<T> Task { get; }
-        public T Result => Task.Result;
-        public bool IsDone => Task.IsCompleted;
         public TaskAwaiter<T> GetAwaiter() => Task.GetAwaiter();
     }
 }
@@ -60,16 +57,9 @@ namespace UnityEngine.AddressableAssets {
 
     public static class Addressables {
         const string ScenePrefix = "Assets/Game/Scenes/", SceneSuffix = ".unity";
-        static readonly Dictionary<string, List<Object>> labels = new Dictionary<string, List<Object>>();
-
-        /// <summary>The host registers the assets of a label (none is fine).</summary>
-        public static void RegisterAssets(string label, params Object[] assets) => labels[label] = assets.ToList();
-
-        public static AsyncOperationHandle<IList<T>> LoadAssetsAsync<T>(string label, Action<T> callback) where T : Object {
-            IList<T> found = (labels.TryGetValue(label, out var list) ? list : new List<Object>()).OfType<T>().ToList();
-            foreach (var asset in found) callback?.Invoke(asset);
-            return new AsyncOperationHandle<IList<T>>(Task.FromResult(found));
-        }
+        /// <summary>The game's labels ("FirstLoad", "default") hold no assets here: the scene builders make them.</summary>
+        public static AsyncOperationHandle<IList<T>> LoadAssetsAsync<T>(string label, Action<T> callback) where T : Object =>
+            new AsyncOperationHandle<IList<T>>(Task.FromResult<IList<T>>(new List<T>()));
 
         public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, SceneManagement.LoadSceneMode mode = SceneManagement.LoadSceneMode.Single) {
             var address = key.ToString();

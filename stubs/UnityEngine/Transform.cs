@@ -22,7 +22,6 @@ namespace UnityEngine {
             _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -37,10 +36,6 @@ namespace UnityEngine {
             Engine.Refresh(gameObject);
         }
 
-        public bool IsChildOf(Transform other) {
-            for (var t = this; t != null; t = t._parent) if (t == other) return true;
-            return false;
-        }
 
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Vector3 position {

@@ -12,9 +12,7 @@ namespace UnityEngine.EventSystems {
     public class BaseEventData {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         internal EventSystem currentInputModule { get; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public void Reset() => used = false;
+        public void Reset() { }
         public GameObject selectedObject {
             get => currentInputModule ? currentInputModule.currentSelectedGameObject : null;
             set => currentInputModule?.SetSelectedGameObject(value);
@@ -24,7 +22,6 @@ namespace UnityEngine.EventSystems {
     public class AxisEventData : BaseEventData {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
         public MoveDirection moveDir { get; set; }
-        public Vector2 moveVector { get; set; }
     }
     public class PointerEventData : BaseEventData {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -38,7 +35,6 @@ namespace UnityEngine.EventSystems {
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
     public class EventSystem : UIBehaviour {
         public static EventSystem current { get; set; }
@@ -78,7 +74,6 @@ namespace UnityEngine.UI {
         [SerializeField] Color _color = Color.white;
         public virtual Color color { get => _color; set => _color = value; }
         public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
         public void SetVerticesDirty() => verticesDirty = true;
         bool verticesDirty = true;
@@ -96,11 +91,10 @@ namespace UnityEngine.UI {
             mesh = vh;
         }
     }
-    public class MaskableGraphic : Graphic { }
-    public class Image : MaskableGraphic {
+    public class Image : Graphic {
         public Sprite sprite { get; set; }
     }
-    public class Text : MaskableGraphic {
+    public class Text : Graphic {
         public string text { get; set; } = "";
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
@@ -156,10 +150,6 @@ namespace UnityEngine.UI {
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable {
-        public bool isOn { get; set; }
-    }
-
     public class Dropdown : Selectable {
         public class OptionData {
             public OptionData(string text) { this.text = text; }
@@ -192,14 +182,11 @@ namespace UnityEngine.UI {
     public class LayoutElement : UIBehaviour {
         public float minWidth { get; set; } = -1;
         public float minHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
     }
     public abstract class LayoutGroup : UIBehaviour { }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup {
         public float spacing { get; set; }
     }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public struct UIVertex {
