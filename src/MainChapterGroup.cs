@@ -622,6 +622,8 @@ public class MainChapterGroup : ChapterGroup
             }
         }
 
+        SaveInspector.model.lastViewScenarioName = scenarioName;
+        SaveInspector.Save();
         _TransitionScenarioScene(scenarioName);
     }
 

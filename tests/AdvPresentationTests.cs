@@ -69,7 +69,7 @@ public class AdvPresentationTests {
     public void MusicLoopsAndFadesAndEffectsAreWaitedFor() {
         using var play = new Play();
         Play.WriteBundleClip(play.dataPath, "sounds", "jingle", 1.5f);
-        Play.WriteScenario(play.dataPath, "English", "day1",
+        Play.WriteScenario(play.dataPath, "English", "day0",
             "[Message.CreateAndFocus(main, window, 0, -300)][Sound.BGMPlay(bgm_office)][Sound.TweenVolume(bgm_office, 0.2, 0.5)]" +
             "[Sound.SEPlay(se_phone_ring, Wait)]Rang.[Sound.SEPlay(sounds/jingle, Wait)]Jingled.[l][Sound.FadeDestroy(bgm_office, 0.5)][Wait(5000)]");
         play.Run("wait 5", "click StartButton", "wait 2");

@@ -58,13 +58,13 @@ public class AdvTests {
             "[Define.Number(score, 3)][Define.String(name, \"ann\")]" +
             "[IfNumberJump(score, >=, 3, high, low)]\n[Define.BookMark(low)]low[Jump(end)]\n[Define.BookMark(high)]high\n" +
             "[Define.BookMark(end)][IfStringJump(name, ==, \"bob\", bob, notbob)]\n[Define.BookMark(bob)]bob[l]\n[Define.BookMark(notbob)]-notbob[l]\n" +
-            "[Define.ClearAll][IfNumberJump(score, =, 0, zero)]-kept[Define.BookMark(zero)]-cleared[l][TransitionScenario(day2)]",
-            ("day2", Window + "Day two.[l]"));
+            "[Define.ClearAll][IfNumberJump(score, =, 0, zero)]-kept[Define.BookMark(zero)]-cleared[l][TransitionScenario(day1)]",
+            ("day1", Window + "Day two.[l]"));
         Assert.Equal("high-notbob", Play.message);
         play.Run("mouse", "wait 0.5");
         Assert.Equal("high-notbob-cleared", Play.message);
         play.Run("mouse", "wait 1");
-        Assert.Equal("day2", ScenarioHierarchy.nextScenario);
+        Assert.Equal("day1", ScenarioHierarchy.nextScenario);
         Assert.Equal("Day two.", Play.message);
     }
 

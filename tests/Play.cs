@@ -36,10 +36,10 @@ public sealed class Play : IDisposable {
     }
 
     /// <summary>What the screen command prints now.</summary>
-    /// <summary>Starts a new game whose first scenario (day1) is this text, and waits until it runs.</summary>
-    public static Play Scenario(string day1, params (string name, string text)[] others) {
+    /// <summary>Starts a new game whose first scenario (day0) is this text, and waits until it runs.</summary>
+    public static Play Scenario(string day0, params (string name, string text)[] others) {
         var play = new Play();
-        WriteScenario(play.dataPath, "English", "day1", day1);
+        WriteScenario(play.dataPath, "English", "day0", day0);
         foreach (var (name, text) in others) WriteScenario(play.dataPath, "English", name, text);
         return play.Run("wait 5", "click StartButton", "wait 2.5");
     }

@@ -42,12 +42,12 @@ public class StartTests {
     [Fact]
     public void SavedModelIsReadBackAfterRestart() {
         using var play = Play.ToTitle();
-        SaveInspector.model.openScenarioKeyList.Add("day2");
+        SaveInspector.model.openScenarioKeyList.Add("day1");
         SaveInspector.model.resultList.Add(new TelephoneProjectResutSaveModel(RankType.A, 3));
         SaveInspector.Save();
 
         play.Start().Run("wait 1");
-        Assert.Equal(new[] { "day2" }, SaveInspector.model.openScenarioKeyList);
+        Assert.Equal(new[] { "day1" }, SaveInspector.model.openScenarioKeyList);
         Assert.Equal(RankType.A, SaveInspector.model.resultList[0].rankType);
         Assert.Equal(3, SaveInspector.model.resultList[0].missCount);
     }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 public class TagScriptTests {
-    /// <summary>A new game whose day1 goes to the Tutorial scene with the tag script "tut".</summary>
+    /// <summary>A new game whose day0 goes to the Tutorial scene with the tag script "tut".</summary>
     static Play Tutorial(string script, params (string name, string text)[] others) =>
         Play.Scenario("[TransitionScene(Tutorial, tut)]", others.Prepend(("tut", script)).ToArray()).Run("wait 1");
 

@@ -34,13 +34,13 @@ public class TitleTests {
     public void StartButtonContinuesFromLastOpenedScenarioOrDefault() {
         using var play = Play.ToTitle().Run("click StartButton", "wait 2");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
-        Assert.Equal("day1", ScenarioHierarchy.nextScenario);
+        Assert.Equal("day0", ScenarioHierarchy.nextScenario);
 
-        SaveInspector.model.openScenarioKeyList.AddRange(new[] { "day1", "day2" });
+        SaveInspector.model.openScenarioKeyList.AddRange(new[] { "day0", "day1" });
         SaveInspector.Save();
         play.Start().Run("wait 5", "click StartButton", "wait 2");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
-        Assert.Equal("day2", ScenarioHierarchy.nextScenario);
+        Assert.Equal("day1", ScenarioHierarchy.nextScenario);
     }
 
     [Fact]
@@ -48,7 +48,7 @@ public class TitleTests {
         using var play = Play.ToTitle();
         Assert.Contains("/Canvas/VersionText text=\"ver 1.0.0\"", play.Screen());
 
-        SaveInspector.model.openScenarioKeyList.Add("day3");
+        SaveInspector.model.openScenarioKeyList.Add("day2");
         play.Run("click DeleteSaveButton");
         Assert.Empty(SaveInspector.model.openScenarioKeyList);
         Assert.True(SaveInspector.model.isFirstStartUp);
@@ -102,6 +102,6 @@ public class TitleTests {
 
         play.Run("click ScenarioButton", "wait 2");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
-        Assert.Equal("day1", ScenarioHierarchy.nextScenario);
+        Assert.Equal("day0", ScenarioHierarchy.nextScenario);
     }
 }

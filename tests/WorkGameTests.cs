@@ -5,11 +5,11 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class WorkGameTests {
-    /// <summary>Starts a new game whose day1 sets up work day 0 and goes to that work scene.</summary>
+    /// <summary>Starts a new game whose day0 sets up work day 0 and goes to that work scene.</summary>
     static Play Work(string scene = "Game", string difficulty = "0, 2, 10, 1, 1") {
         var play = new Play();
-        Play.WriteScenario(play.dataPath, "English", "day1", $"[Work.SetDifficuly({difficulty})][TransitionScene({scene}, day1_end)]");
-        Play.WriteScenario(play.dataPath, "English", "day1_end", "[Message.CreateAndFocus(main, window, 0, -300)]Back.[l]");
+        Play.WriteScenario(play.dataPath, "English", "day0", $"[Work.SetDifficuly({difficulty})][TransitionScene({scene}, day0_end)]");
+        Play.WriteScenario(play.dataPath, "English", "day0_end", "[Message.CreateAndFocus(main, window, 0, -300)]Back.[l]");
         return play.Run("wait 5", "click StartButton", "wait 2");
     }
 

@@ -13,14 +13,14 @@ public class WorkTests {
 
     [Fact]
     public void WorkSetupAndSaveCommandsWriteTheSave() {
-        using var play = Play.Scenario(Window + "[Work.SetDifficuly(2, 4, 30, 1.5, 2.5)][Save.Scenario(day1, day2)][Save.SideScenario(day1_side)]" +
+        using var play = Play.Scenario(Window + "[Work.SetDifficuly(2, 4, 30, 1.5, 2.5)][Save.Scenario(day0, day1)][Save.SideScenario(day0_side)]" +
             "[Save.CurrentScenario]saved[l]");
         var difficulty = ScenarioHierarchy.nextWorkDifficulty;
         Assert.Equal((2, 4, 30f, 1.5f, 2.5f), (difficulty.dayIndex, difficulty.maxCallCount, difficulty.overTime, difficulty.viewWaitRange.min, difficulty.viewWaitRange.max));
         play.Start().Run("wait 1");
-        Assert.Equal(new[] { "day1", "day2" }, SaveInspector.model.openScenarioKeyList);
-        Assert.Equal(new[] { "day1_side" }, SaveInspector.model.sideScenarioKeyList);
-        Assert.Equal("day2", SaveInspector.model.lastViewScenarioName);
+        Assert.Equal(new[] { "day0", "day1" }, SaveInspector.model.openScenarioKeyList);
+        Assert.Equal(new[] { "day0_side" }, SaveInspector.model.sideScenarioKeyList);
+        Assert.Equal("day1", SaveInspector.model.lastViewScenarioName);
     }
 
     [Theory]
@@ -30,7 +30,7 @@ public class WorkTests {
     [InlineData(5, RankType.C)]
     public void ResultRankFollowsMissThresholds(int misses, RankType rank) {
         using var play = new Play();
-        Play.WriteScenario(play.dataPath, "English", "day1", "[Wait(3000)][Save.Result(1, 0, 2, 4)][Wait(5000)]");
+        Play.WriteScenario(play.dataPath, "English", "day0", "[Wait(3000)][Save.Result(1, 0, 2, 4)][Wait(5000)]");
         play.Run("wait 5", "click StartButton");
         ScenarioHierarchy.lastMiss = misses;
         play.Run("wait 5");
@@ -42,7 +42,7 @@ public class WorkTests {
     [Fact]
     public void ResultShowsStampUnlocksDayAchievementAndBranches() {
         using var play = new Play();
-        Play.WriteScenario(play.dataPath, "English", "day1", Window + "[Work.SetDifficuly(1)][Wait(3000)][Result.Show(r, 0, 2, 4)]" +
+        Play.WriteScenario(play.dataPath, "English", "day0", Window + "[Work.SetDifficuly(1)][Wait(3000)][Result.Show(r, 0, 2, 4)]" +
             "[Result.IfRankJump(r, S, top, rest)][Define.BookMark(top)]top[l][Define.BookMark(rest)]rest[l]");
         play.Run("wait 5", "click StartButton");
         ScenarioHierarchy.lastMiss = 2;
@@ -63,7 +63,7 @@ public class WorkTests {
         foreach (var rank in ranks) SaveInspector.model.resultList.Add(new TelephoneProjectResutSaveModel(rank, 0));
         foreach (var name in new[] { "ending_s", "ending_a", "ending_b", "ending_c" })
             Play.WriteScenario(play.dataPath, "English", name, Window + name + "[l]");
-        Play.WriteScenario(play.dataPath, "English", "day1", "[TransitionEnding]");
+        Play.WriteScenario(play.dataPath, "English", "day0", "[TransitionEnding]");
         play.Run("click StartButton", "wait 3");
         Assert.Equal(ending, ScenarioHierarchy.nextScenario);
         Assert.Equal(ending, Play.message);
@@ -72,7 +72,7 @@ public class WorkTests {
     [Fact]
     public void EndingPlaysStaffRollReturnsToTitleAndUnlocksEndingAchievements() {
         using var play = Play.ToTitle();
-        Play.WriteScenario(play.dataPath, "English", "day1", "[Save.Ending(S)][Save.Ending(A)][Save.Ending(B)][Save.Ending(C)][FadeOut(0.2, Wait)][ShowEnding]");
+        Play.WriteScenario(play.dataPath, "English", "day0", "[Save.Ending(S)][Save.Ending(A)][Save.Ending(B)][Save.Ending(C)][FadeOut(0.2, Wait)][ShowEnding]");
         play.Run("click StartButton", "wait 3");
         Assert.NotNull(GameObject.Find("EndingCredits"));
         Assert.Contains("* sound start: audio_staffroll", play.output.ToString());
@@ -85,41 +85,46 @@ public class WorkTests {
     [Fact]
     public void OpenNextScenarioUnlocksNextDayAndSideChapterThenPlaysIt() {
         using var play = Play.ToTitle();
-        Play.WriteScenario(play.dataPath, "English", "day2", Window + "Day two.[l]");
-        Play.WriteScenario(play.dataPath, "English", "day1", "[Save.Scenario(day1)][OpenNextScenario]");
+        Play.WriteScenario(play.dataPath, "English", "day1", Window + "Day two.[l]");
+        Play.WriteScenario(play.dataPath, "English", "day0", "[Save.Scenario(day0)][OpenNextScenario]");
         play.Run("click StartButton", "wait 8");
-        Assert.Equal(new[] { "day1", "day2" }, SaveInspector.model.openScenarioKeyList);
-        Assert.Equal(new[] { "day1_side" }, SaveInspector.model.sideScenarioKeyList);
-        Assert.True(GameObject.Find("day2").GetComponent<Telephone.ChapterHistory.View.SelectableChapterView>().enabled);
-        Assert.False(GameObject.Find("day3").GetComponent<Telephone.ChapterHistory.View.SelectableChapterView>().enabled);
+        Assert.Equal(new[] { "day0", "day1" }, SaveInspector.model.openScenarioKeyList);
+        Assert.Equal(new[] { "day0_side" }, SaveInspector.model.sideScenarioKeyList);
+        Assert.True(GameObject.Find("day1").GetComponent<Telephone.ChapterHistory.View.SelectableChapterView>().enabled);
+        Assert.False(GameObject.Find("day2").GetComponent<Telephone.ChapterHistory.View.SelectableChapterView>().enabled);
 
-        play.Run("click day2", "wait 3");
-        Assert.Equal("day2", ScenarioHierarchy.nextScenario);
+        play.Run("click day1", "wait 3");
+        Assert.Equal("day1", ScenarioHierarchy.nextScenario);
         Assert.Equal("Day two.", Play.message);
     }
 
     [Fact]
-    public void ReplayingEarlierDayAsksFirstAndCutsTheSaveBack() {
+    public void ChapterHistoryShowsStoryReturnsToTitleAndReplayingEarlierDayCutsTheSaveBack() {
         using var play = Play.ToTitle();
-        SaveInspector.model.openScenarioKeyList.AddRange(new[] { "day1", "day2", "day3" });
-        SaveInspector.model.resultList.Add(new TelephoneProjectResutSaveModel(RankType.B, 3));
+        SaveInspector.model.openScenarioKeyList.AddRange(new[] { "day0", "day1", "day2" });
+        SaveInspector.model.resultList.AddRange(new[] { new TelephoneProjectResutSaveModel(RankType.B, 3), new TelephoneProjectResutSaveModel(RankType.S, 0) });
         SaveInspector.model.endingRankList.Add(RankType.A);
-        SaveInspector.model.lastViewScenarioName = "day3";
-        Play.WriteScenario(play.dataPath, "English", "day3", "[OpenChapterHistory]");
-        Play.WriteScenario(play.dataPath, "English", "day1", Window + "Day one again.[l]");
+        SaveInspector.model.lastViewScenarioName = "day1";
+        Play.WriteScenario(play.dataPath, "English", "day2", "[OpenChapterHistory]");
+        Play.WriteScenario(play.dataPath, "English", "day0", Window + "Day one again.[l]");
         play.Run("click StartButton", "wait 4");
-        Assert.True(GameObject.Find("day1_work_end_B").GetComponent<Telephone.ChapterHistory.View.SelectableResultChapterView>().enabled);
-        Assert.False(GameObject.Find("day1_work_end_S").GetComponent<Telephone.ChapterHistory.View.SelectableResultChapterView>().enabled);
+        Assert.Null(GameObject.Find("hc_1"));
+        Assert.True(GameObject.Find("day0_work_end_B").GetComponent<Telephone.ChapterHistory.View.SelectableResultChapterView>().enabled);
+        Assert.False(GameObject.Find("day0_work_end_S").GetComponent<Telephone.ChapterHistory.View.SelectableResultChapterView>().enabled);
         Assert.True(GameObject.Find("ending_a").GetComponent<Telephone.ChapterHistory.View.SelectableChapterView>().enabled);
 
-        play.Run("click day1", "wait 1", "click NoButton", "wait 1");
+        play.Run("click day0", "wait 1", "click NoButton", "wait 1");
         Assert.Null(GameObject.Find("YesNoDialog(Clone)"));
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
         Assert.Equal(3, SaveInspector.model.openScenarioKeyList.Count);
+        play.Run("click ChapterReturnButton", "wait 3");
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
 
-        play.Run("click day1", "wait 1", "click YesButton", "wait 4");
-        Assert.DoesNotContain("day2", SaveInspector.model.openScenarioKeyList);
+        play.Run("click StartButton", "wait 4", "click day0", "wait 1", "click YesButton", "wait 4");
         Assert.Equal("Day one again.", Play.message);
+        play.Start().Run("wait 1");
+        Assert.Equal(new[] { "day0" }, SaveInspector.model.openScenarioKeyList);
+        Assert.Empty(SaveInspector.model.resultList);
     }
 
     [Fact]

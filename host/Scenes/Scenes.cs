@@ -71,12 +71,12 @@ public static partial class Scenes {
         menu.AddComponent<VerticalLayoutGroup>();
         menu.AddComponent<LayoutSpacingLocalization>().Set("_spaceList", new List<float> { 20, 30, 25 });
         var start = Make.Button<SighUIButton>("StartButton", menu, "はじめる");
-        start.gameObject.AddComponent<GameStartButton>().Set("_defaultScenarioName", "day1");
+        start.gameObject.AddComponent<GameStartButton>().Set("_defaultScenarioName", "day0");
         var startLabel = start.transform.GetChild(0).gameObject;
         startLabel.AddComponent<TextLocalization>().Set("_textList", new[] { "はじめる", "Start", "开始" });
         startLabel.AddComponent<FontLocalization>().Set("_fontList", new[] { new Font("font_ja"), new Font("font_en"), new Font("font_zh") });
         startLabel.AddComponent<TextLineSpacingLocalization>().Set("_lineSpacingList", new List<float> { 1.2f, 1f, 1.1f });
-        Make.Button<SighUIButton>("ScenarioButton", menu, "Prologue").gameObject.AddComponent<ScenarioStartButton>().Set("_startScenarioName", "day1");
+        Make.Button<SighUIButton>("ScenarioButton", menu, "Prologue").gameObject.AddComponent<ScenarioStartButton>().Set("_startScenarioName", "day0");
         var staffRollButton = Make.Button<SighUIButton>("StaffRollButton", menu, "Staff");
         var hundred = Make.Button<SighUIButton>("HundredCallButton", menu, "100 calls");
         hundred.gameObject.AddComponent<HundredCallModeButton>().Set("_introScenario", "hundred_intro")

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes {
-    public static readonly string[] MainChapters = { "day1", "day2", "day3" };
+    public static readonly string[] MainChapters = { "day0", "day1", "day2" };
 
     /// <summary>A chapter button: SighUIButton, label, dark layer shown while it is shut.</summary>
     static T ChapterView<T>(string name, GameObject parent, object model) where T : MonoBehaviour {
@@ -45,10 +45,10 @@ public static partial class Scenes {
             view.transform.localPosition = new Vector3(-1400 + i * 1000, 100);
             return view;
         }).ToList();
-        var side = ChapterView<SelectableChapterView>("day1_side", content, new Chapter("day1_side"));
+        var side = ChapterView<SelectableChapterView>("day0_side", content, new Chapter("day0_side"));
         side.transform.localPosition = new Vector3(-1400, -100);
         var results = MainChapters.Select((day, i) => {
-            var group = Make.Node("Result" + (i + 1), content);
+            var group = Make.Node("Result" + i, content);
             group.transform.localPosition = new Vector3(-900 + i * 1000, 100);
             var views = System.Enum.GetNames(typeof(RankType))
                 .Select(rank => ChapterView<SelectableResultChapterView>(day + "_work_end_" + rank, group, new ChapterResult(day + "_work_end"))).ToList();
@@ -71,6 +71,8 @@ public static partial class Scenes {
             .Set("_chapterGroupList", new ChapterGroup[] { mainObject.GetComponent<MainChapterGroup>(), hundred })
             .Set("_chapterGroupDropdown", dropdown).Set("_returnButton", returnButton);
         history.enabled = false;
+        returnButton.onClick.AddListener(history.Close);
+        returnButton.gameObject.AddComponent<SceneChangeButton>().Set("_toScene", SceneType.Title);
         foreach (Transform child in historyObject.transform) child.gameObject.SetActive(false);
         return history;
     }
@@ -95,10 +97,13 @@ public static partial class Scenes {
             view.enabled = false;
             return view;
         }
-        return groupObject.AddComponent<HundredCalChapterGroup>().Set("_chapterGroupType", ChapterGroupType.HundredCall)
+        var group = groupObject.AddComponent<HundredCalChapterGroup>().Set("_chapterGroupType", ChapterGroupType.HundredCall)
             .Set("_mainScenarioFolder", "HundredCall/").Set("_carpeScenarioFolder", "HundredCall/").Set("_scrollRect", scroll)
             .Set("_mainChapterViewList", HundredChapters.Select((c, i) => View(c, i, 100)).ToList())
             .Set("_carpeChapterViewList", CarpeChapters.Select((c, i) => View(c, i, -100)).ToList());
+        group.enabled = false;
+        scrollObject.SetActive(false);
+        return group;
     }
 
     /// <summary>The hundred-call mode: the work game with lives, progress and the chapter history.</summary>
