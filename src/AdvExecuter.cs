@@ -50,11 +50,15 @@ public class AdvExecuter : MonoBehaviour, IAdvExecuter
 	}
 
 	/// <summary>
-	/// The run goes on from this line index after the current command.
+	/// The run goes on from this line index after the current command; -1 (a line not found)
+	/// leaves it on the next line.
 	/// </summary>
 	public void SkipCurrentIndex(int index)
 	{
-		_currentIndex = index;
+		if (index >= 0)
+		{
+			_currentIndex = index;
+		}
 	}
 
 	public UniTask ExecuteScenario(string text)

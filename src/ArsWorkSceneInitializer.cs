@@ -46,6 +46,6 @@ public class ArsWorkSceneInitializer : MonoBehaviour
     }
     async UniTask _OnEndGame()
     {
-
+        await SceneTransitioner.TransitionScene(gameObject.scene, SceneType.Scenario.ToString());
     }
 }

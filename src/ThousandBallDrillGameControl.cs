@@ -175,8 +175,6 @@ public class ThousandBallDrillGameControl : ConnectGameControl
                 }).AddTo(tempDisposable);
 
 
-            // Added to this instead of tempDisposable, so this subscription lasts as long as the
-            // control.
             ghostTextArea.onTimeOverAsObservable
                 .Subscribe(_ =>
                 {
@@ -184,7 +182,7 @@ public class ThousandBallDrillGameControl : ConnectGameControl
                     {
                         _AddLifeCount(-1);
                     }
-                }).AddTo(this);
+                }).AddTo(tempDisposable);
 
 
             // 奥に行くときに破棄しておく

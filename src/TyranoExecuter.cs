@@ -1008,12 +1008,20 @@ public class TyranoExecuter : MonoBehaviour
                     Debug.LogError("[" + tag + "] 引数2<" + mode + ">はFadeModeに使えません");
                 }
             }
-            // In wait mode no pass is emitted here, so the script stays on this tag until
-            // something else emits one.
+            // The fade starts in both modes; in wait mode the pass is emitted once it has ended.
+            var fade = FaderCanvas.FadeIn(fadeTime);
             if (mode == "wait")
             {
+                _PassAfter(fade).Forget();
                 return;
             }
+            fade.Forget();
+            _onPassSubject.OnNext(Unit.Default);
+        }
+
+        async UniTask _PassAfter(UniTask fade)
+        {
+            await fade;
             _onPassSubject.OnNext(Unit.Default);
         }
     }
@@ -1052,13 +1060,22 @@ public class TyranoExecuter : MonoBehaviour
                     Debug.LogError("[" + tag + "] 引数2<" + mode + ">はFadeModeに使えません");
                 }
             }
+            // The fade starts in both modes; in wait mode the pass is emitted once it has ended.
+            var fade = FaderCanvas.FadeOut(fadeTime);
             if (mode == "wait")
             {
+                _PassAfter(fade).Forget();
                 return;
             }
+            fade.Forget();
             _onPassSubject.OnNext(Unit.Default);
         }
 
+        async UniTask _PassAfter(UniTask fade)
+        {
+            await fade;
+            _onPassSubject.OnNext(Unit.Default);
+        }
     }
 
     [Serializable]

@@ -112,6 +112,13 @@ public class AdvTests {
     }
 
     [Fact]
+    public void JumpToUnknownBookmarkIsLoggedAndRunsTheNextLine() {
+        using var play = Play.Scenario(Window + "[Jump(nowhere)]After.[l]");
+        Assert.Contains("error: [Jump] ジャンプブックマーク<nowhere>は存在しません", play.output.ToString());
+        Assert.Equal("After.", Play.message);
+    }
+
+    [Fact]
     public void ParserSkipsCommentsAndSplitsTagsTextAndArguments() {
         var data = new TextData("  ; a comment [Wait(1)]\n\ttext[a(1，2 , x y )]more[b]\r\n[c 2]end;semi[unclosed");
         Assert.Equal(new[] { "Default", "a", "Default", "b", "c", "Default", "Default" }, data.textLineList.Select(l => l.name));

@@ -48,8 +48,10 @@ public class HundredCallTests {
         Assert.Equal(2, lives.currentLife);
         Assert.Equal(new[] { "life_on", "life_on", "life_off" }, lives.GetComponentsInChildren<Image>().Select(i => i.sprite.name));
 
-        play.Run("wait 40");
-        Assert.Equal(0, lives.currentLife);
+        for (var guard = 0; lives.currentLife > 0 && guard < 400; guard++) play.Run("wait 0.1");
+        Assert.Equal(3, ScenarioHierarchy.lastMiss);
+        play.Run("wait 10");
+        Assert.DoesNotContain("exception", play.output.ToString(), System.StringComparison.OrdinalIgnoreCase);
         Assert.Equal(control.progressCount.ToString(), GameObject.Find("Progress").GetComponent<Text>().text);
         Assert.Equal(control.progressCount, SaveInspector.model.hundredCallModeHighProgressScore);
         Assert.Equal(0, SaveInspector.model.hundredCallModeHighCorrectScore);

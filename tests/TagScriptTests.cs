@@ -50,6 +50,16 @@ public class TagScriptTests {
     }
 
     [Fact]
+    public void FadeOutWithWaitHoldsTheScriptForTheFade() {
+        using var play = Tutorial(Setup + "[FadeIn 0.2, wait][FadeOut 3, wait]Faded.[l]");
+        Assert.True(string.IsNullOrEmpty(Text));
+        Assert.InRange(GameObject.Find("Fader").GetComponent<Image>().color.a, 0.01f, 0.99f);
+        play.Run("wait 3");
+        Assert.Equal(1f, GameObject.Find("Fader").GetComponent<Image>().color.a);
+        Assert.Equal("Faded.", Text);
+    }
+
+    [Fact]
     public void BackgroundResultSoundAndButtonFunctionsWork() {
         using var play = Tutorial(Setup +
             "[SetBackGroundImage bg_office][BackGroundColor 1, 0, 0, 1, 0.2][BackGroundBlind 0.5, 0.2][BGMPlay(music) bgm_office]\n" +

@@ -81,8 +81,10 @@ public class WorkGameTests {
     public void ArsWorkRunsTheSameGame() {
         using var play = Work("ArsWork", "0, 3, 2, 0.5, 0.5");
         Assert.NotNull(Object.FindObjectOfType<ArsWorkGameControl>());
-        play.Run("wait 8");
+        play.Run("wait 25");
         Assert.Equal(3, ScenarioHierarchy.lastMiss);
+        Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
+        Assert.Equal("Back.", Play.message);
     }
 
     [Fact]

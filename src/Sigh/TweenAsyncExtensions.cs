@@ -9,7 +9,8 @@ namespace Sigh
 	public static class TweenAsyncExtensions
 	{
 		/// <summary>
-		/// Ends when the tween is killed, which a finished tween also is; the token kills it.
+		/// Ends when the tween is killed, which a finished tween also is; the token kills it and
+		/// then throws OperationCanceledException, so the awaiting method stops there.
 		/// </summary>
 		public static async UniTask ToAsync(this Tween tween, CancellationToken token = default)
 		{
@@ -30,6 +31,7 @@ namespace Sigh
 			{
 				await UniTask.WaitUntil(() => isDone);
 			}
+			token.ThrowIfCancellationRequested();
 		}
 
 		/// <summary>
