@@ -90,7 +90,7 @@ public class GameHost {
 
     /// <summary>Prints every active object that shows something, in hierarchy order.</summary>
     void Screen() {
-        _output.WriteLine($"--- screen at {Time.time:F2}s, scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
+        _output.WriteLine($"--- screen at {Time.time:F2}s, scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}, window {UnityEngine.Screen.width}x{UnityEngine.Screen.height}");
         var roots = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
             .Concat(UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null && g.scene.name == "DontDestroyOnLoad"));
         foreach (var root in roots) Print(root, "");

@@ -30,12 +30,8 @@ public class WindowAdjuster : MonoBehaviour
 
     private void FixedUpdate()
     {
-        // Both sides must change before any adjustment; resizing along a single edge is skipped.
-        if (_lastWidth == Screen.width)
-        {
-            return;
-        }
-        if (_lastHeight == Screen.height)
+        // Nothing to adjust until either side changes.
+        if (_lastWidth == Screen.width && _lastHeight == Screen.height)
         {
             return;
         }

@@ -21,16 +21,23 @@ public class MenuTests {
 
         play.Run("select OptionButton", "press UISubmit", "wait 0.5");
         Assert.Contains("* sound start: se_decide", play.output.ToString());
+        Assert.True(GameObject.Find("OptionJapanese").GetComponentInChildren<Image>().enabled);
         play.Run("press UIDown");
         Assert.True(GameObject.Find("OptionEnglish").GetComponentInChildren<Image>().enabled);
         play.Run("press UIUp", "press UISubmit", "wait 0.2");
         Assert.Equal(LanguageType.Japanese, ScenarioHierarchy.langageType);
         Assert.False(GameObject.Find("OptionEnglish").GetComponentInChildren<Image>().enabled);
+        Assert.Equal("OptionHold", Selected.name);
+        Assert.False(Application.isQuitting);
         play.Run("press UIDown", "press UISubmit", "wait 0.2");
         Assert.Equal(LanguageType.English, ScenarioHierarchy.langageType);
         play.Run("press UICancel", "wait 0.5");
         Assert.Null(GameObject.Find("OptionList"));
+        Assert.Equal("OptionButton", Selected.name);
+        Assert.Equal(new Color(0.3f, 0.3f, 0.3f), Find<Image>("OptionIndicator").color);
 
+        play.Run("select LanguageGroup", "press UIUp", "press UISubmit", "wait 0.2");
+        Assert.Equal(LanguageType.English, ScenarioHierarchy.langageType);
         play.Run("select LanguageGroup", "press UICancel");
         Assert.Equal("StartButton", Selected.name);
     }
@@ -70,6 +77,8 @@ public class MenuTests {
     public void WindowKeepsAspectAndCameraAndPanelFollow() {
         using var play = Play.ToTitle().Run("resize 1280 1000", "wait 0.2");
         Assert.Equal((1280, 720), (Screen.width, Screen.height));
+        play.Run("resize 1600 720", "wait 0.2");
+        Assert.Contains("window 1280x720", play.Screen());
         Assert.Equal(4.8f, Find<Camera>("Main Camera").orthographicSize, 2);
         Assert.Equal(0.316f, Find<Camera>("Main Camera").rect.width, 3);
 
@@ -89,6 +98,7 @@ public class MenuTests {
         var mesh = Find<Text>("TitleText").mesh;
         Assert.Equal(new Color(1, 0.9f, 0.5f), mesh[0].color);
         Assert.Equal(Color.white, mesh[3].color);
+        Assert.Equal(new Color(0.3f, 0.3f, 0.3f), Find<Image>("OptionIndicator").color);
         play.Run("click OptionButton", "wait 0.5");
         Assert.Equal(new Color(1, 0.8f, 0.2f), Find<Image>("OptionIndicator").color);
         Assert.Equal(new Vector2(20, 600), ((RectTransform)GameObject.Find("LeftGradient").transform).sizeDelta);

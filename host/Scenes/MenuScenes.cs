@@ -53,10 +53,11 @@ public static partial class Scenes {
         var input = ScriptableObject.CreateInstance<SelectableUIAreaInputSetting>()
             .Set("_fourDirectionInputSetting", ScriptableObject.CreateInstance<FourDirectionSetting>().Set("_upKey", "UIUp").Set("_leftKey", "UILeft").Set("_downKey", "UIDown").Set("_rightKey", "UIRight"))
             .Set("_acceptCancelInputSetting", ScriptableObject.CreateInstance<AcceptCancelInputSetting>().Set("_acceptKey", "UISubmit").Set("_cancelKey", "UICancel"));
-        var cancel = System.Activator.CreateInstance(typeof(VerticalSelectableUIArea).GetNestedType("_OnCancelSetting", System.Reflection.BindingFlags.NonPublic), true)
-            .Set("_cancelEvent", Invoke(null, window.Close));
-        var area = list.AddComponent<VerticalSelectableUIArea>().Set("_selectableUIList", elements).Set("_inputSetting", input)
-            .Set("_onLoadActivate", true).Set("_cancelSetting", cancel);
+        var area = list.AddComponent<VerticalSelectableUIArea>().Set("_selectableUIList", elements).Set("_inputSetting", input);
+        area.enabled = false;
+        // While the window is open this group holds the selection: it moves nowhere, so the title menu takes no presses, and its cancel closes the window.
+        var hold = Make.Add<SelectableGroup>("OptionHold", windowObject).Set("_onCancelEvent", Event(window.Close));
+        hold.navigation = new Navigation { mode = Navigation.Mode.None };
 
         var savePanel = Make.Node("SavePanel", windowObject);
         var slots = Make.Node("SaveSlots", savePanel);
@@ -67,20 +68,21 @@ public static partial class Scenes {
         }
         savePanel.AddComponent<SaveWindow>().Set("_saveSlotParent", slots.transform);
 
-        window.Set("_onOpenEvent", Event(edge.RefreshView));
+        var open = Make.Button<SighUIButton>("OptionButton", menu, "Options");
+        window.Set("_onOpenEvent", Event(edge.RefreshView, () => area.enabled = true, () => area.Focus(null), hold.Select))
+            .Set("_onCloseEvent", Event(area.Unfocus, open.Select));
         window.enabled = false;
         foreach (Transform child in windowObject.transform) child.gameObject.SetActive(false);
 
-        var open = Make.Button<SighUIButton>("OptionButton", menu, "Options");
         open.onClick.AddListener(window.Open);
         var indicator = Make.Image("OptionIndicator", canvas, "indicator");
         indicator.gameObject.AddComponent<OnChangeEnableColor>().Set("_target", area)
             .Set("_enableColor", new Color(1, 0.8f, 0.2f)).Set("_disableColor", new Color(0.3f, 0.3f, 0.3f));
     }
 
-    static UnityEvent Event(UnityAction action) {
+    static UnityEvent Event(params UnityAction[] actions) {
         var unityEvent = new UnityEvent();
-        unityEvent.AddListener(action);
+        foreach (var action in actions) unityEvent.AddListener(action);
         return unityEvent;
     }
 

@@ -113,7 +113,7 @@ namespace UniRx {
                 var stopped = false;
                 var last = propertySelector(source);
                 observer.OnNext(last);
-                Engine.EachFrame(() => {
+                Engine.EachUpdate(() => {
                     if (stopped) return false;
                     if (source is UnityEngine.Object o && !o) { observer.OnCompleted(); return false; }
                     TProperty now;
