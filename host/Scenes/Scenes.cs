@@ -82,6 +82,7 @@ public static partial class Scenes {
         hundred.gameObject.AddComponent<HundredCallModeButton>().Set("_introScenario", "hundred_intro")
             .Set("_buttonText", hundred.GetComponentInChildren<Text>()).Set("_releasedColor", new Color(1, 0.8f, 0.2f));
         Make.Button<SighUIButton>("TestButton", menu, "Test").gameObject.AddComponent<SceneChangeButton>().Set("_toScene", SceneType.Test);
+        Make.Button<SighUIButton>("TutorialButton", menu, "Tutorial").gameObject.AddComponent<SceneChangeButton>().Set("_toScene", SceneType.Tutorial);
         Make.Button<SighUIButton>("DeleteSaveButton", menu, "Delete save").gameObject.AddComponent<SaveDataDeleteButton>();
         Make.Button<SighUIButton>("ExitButton", menu, "Exit").gameObject.AddComponent<ApplicationExitButton>();
 
