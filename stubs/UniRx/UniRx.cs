@@ -107,18 +107,18 @@ namespace UniRx {
     }
 
     public static class ObserveExtensions {
-        /// <summary>Tells the current value, then each change, checked once a frame; ends when a Unity source is destroyed.</summary>
+        /// <summary>Tells the value at its first poll (the next frame), then each change, checked once a frame; ends when a Unity source is destroyed.</summary>
         public static IObservable<TProperty> ObserveEveryValueChanged<TSource, TProperty>(this TSource source, Func<TSource, TProperty> propertySelector) where TSource : class =>
             Rx.Create<TProperty>(observer => {
                 var stopped = false;
-                var last = propertySelector(source);
-                observer.OnNext(last);
+                var first = true;
+                TProperty last = default;
                 Engine.EachUpdate(() => {
                     if (stopped) return false;
                     if (source is UnityEngine.Object o && !o) { observer.OnCompleted(); return false; }
                     TProperty now;
                     try { now = propertySelector(source); } catch (Exception e) { observer.OnError(e); return false; }
-                    if (!EqualityComparer<TProperty>.Default.Equals(now, last)) { last = now; observer.OnNext(now); }
+                    if (first || !EqualityComparer<TProperty>.Default.Equals(now, last)) { first = false; last = now; observer.OnNext(now); }
                     return !stopped;
                 });
                 return () => stopped = true;

@@ -73,7 +73,10 @@ namespace UnityEngine.UI {
     public class Graphic : UIBehaviour {
         [SerializeField] Color _color = Color.white;
         public virtual Color color { get => _color; set => _color = value; }
-        public Material material { get; set; }
+        static Material _defaultMaterial;
+        Material _material;
+        /// <summary>The material set on the graphic, or one shared default UI material while none is set.</summary>
+        public Material material { get => _material ?? (_defaultMaterial ??= new Material(new Shader("UI/Default"))); set => _material = value; }
         public RectTransform rectTransform => transform as RectTransform;
         public void SetVerticesDirty() => verticesDirty = true;
         bool verticesDirty = true;
