@@ -27,7 +27,6 @@ namespace UnityEngine {
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj, float t = 0) => Engine.QueueDestroy(obj);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object obj) {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;
             if (go) go.transform.root.gameObject.sceneHandle = Engine.DontDestroyScene;
