@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 using System.Collections.Generic;
 using System;
@@ -125,11 +126,17 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         // index 3 and the optional wait mode from index 4.
         Vector2 vec = _registry.ArgsToPosition(args, 1, out x_length);
 
+        if (args.Count <= x_length + 1)
+        {
+            Debug.LogError("ArgumentException");
+            return;
+        }
+
         string duration = args[x_length + 1];
         float t = 0;
         // If the duration does not parse, t stays 0 and the scale is still applied, with a zero
         // duration.
-        if (!float.TryParse(duration, out t))
+        if (!float.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out t))
         {
             Debug.LogError("duration<" + duration + "> is not bool");
         }
@@ -189,9 +196,15 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         // it, then an optional wait mode.
         Vector2 vec = _registry.ArgsToPosition(args, 1, out x_length);
 
+        if (args.Count <= x_length + 1)
+        {
+            Debug.LogError("ArgumentException");
+            return;
+        }
+
         string duration = args[x_length + 1];
         float t = 0;
-        if (!float.TryParse(duration, out t))
+        if (!float.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out t))
         {
             Debug.LogError("duration<" + duration + "> is not bool");
         }
@@ -242,6 +255,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         if (prefab == null)
         {
             Debug.LogError("prefab<" + prefabName + ">は存在しません");
+            return;
         }
 
         // For Create the position starts at index 2, because index 1 holds the prefab name.
@@ -250,19 +264,23 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         var chara = Instantiate(prefab, _objectParent);
         chara.transform.localPosition = vec;
 
-        // Reusing an existing name replaces the map entry with the new instance.
+        // Reusing an existing name destroys the old character and replaces the map entry with the
+        // new instance.
         if (_charactorInstanceMap.ContainsKey(chara_name))
         {
-            Destroy(_charactorInstanceMap[chara_name]);
+            Destroy(_charactorInstanceMap[chara_name].gameObject);
         }
 
         _charactorInstanceMap[chara_name] = chara;
 
         // Keeps the map in step when a character's object is destroyed by anything other than
-        // these commands.
+        // these commands. A newer character under the same name keeps its entry.
         chara.OnDestroyAsObservable().Subscribe(_ =>
         {
-            _charactorInstanceMap.Remove(chara_name);
+            if (_charactorInstanceMap.TryGetValue(chara_name, out var current) && current == chara)
+            {
+                _charactorInstanceMap.Remove(chara_name);
+            }
         });
     }
 
@@ -379,27 +397,27 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         var arg_t = args[5];
 
         // A value that fails to parse is logged and left at 0, and the tween still runs with it.
-        if (!float.TryParse(arg_r, out r))
+        if (!float.TryParse(arg_r, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError("引数1<" + arg_r + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_g, out g))
+        if (!float.TryParse(arg_g, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError("引数2<" + arg_g + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_b, out b))
+        if (!float.TryParse(arg_b, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError("引数3<" + arg_b + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_a, out a))
+        if (!float.TryParse(arg_a, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError("引数4<" + arg_a + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_t, out times))
+        if (!float.TryParse(arg_t, NumberStyles.Float, CultureInfo.InvariantCulture, out times))
         {
             Debug.LogError("引数5<" + arg_t + ">は数字ではありません");
         }
@@ -442,22 +460,22 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         var arg_a = args[4];
 
         // Values that fail to parse are logged and left at 0, and are still applied.
-        if (!float.TryParse(arg_r, out r))
+        if (!float.TryParse(arg_r, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError("引数1<" + arg_r + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_g, out g))
+        if (!float.TryParse(arg_g, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError("引数2<" + arg_g + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_b, out b))
+        if (!float.TryParse(arg_b, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError("引数3<" + arg_b + ">は数字ではありません");
         }
 
-        if (!float.TryParse(arg_a, out a))
+        if (!float.TryParse(arg_a, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError("引数4<" + arg_a + ">は数字ではありません");
         }
@@ -488,7 +506,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
 
         var arg_a = args[1];
 
-        if (!float.TryParse(arg_a, out a))
+        if (!float.TryParse(arg_a, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError("引数2<" + arg_a + ">は数字ではありません");
         }

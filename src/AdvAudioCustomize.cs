@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -159,7 +160,7 @@ public class AdvAudioCustomize : MonoBehaviour, IAdvCustomize
             audioPlayer = _audioPlayerDictionary[targetName];
         }
 
-        if (!float.TryParse(valueString, out value))
+        if (!float.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
         {
             // Always shows args[0] even when the value came from args[1].
             Debug.LogError($"[SetVolume] args0<{args[0]}> is not number");
@@ -205,12 +206,12 @@ public class AdvAudioCustomize : MonoBehaviour, IAdvCustomize
             audioPlayer = _audioPlayerDictionary[targetName];
         }
 
-        if (!float.TryParse(toValueStr, out toValue))
+        if (!float.TryParse(toValueStr, NumberStyles.Float, CultureInfo.InvariantCulture, out toValue))
         {
             Debug.LogError($"[VolumeTween] args0<{args[0]}> is not number");
             return;
         }
-        if (!float.TryParse(durationStr, out duration))
+        if (!float.TryParse(durationStr, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError($"[VolumeTween] args1<{args[1]}> is not number");
             return;
@@ -279,7 +280,7 @@ public class AdvAudioCustomize : MonoBehaviour, IAdvCustomize
         }
 
         float duration = 0.2f;
-        if (args.Count >= 2 && !float.TryParse(args[1], out duration))
+        if (args.Count >= 2 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError($"[FadeOutDispose] args0<{args[0]}> is not number");
             return;

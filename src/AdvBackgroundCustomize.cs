@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
@@ -87,19 +88,19 @@ public class AdvBackgroundCustomize : MonoBehaviour, IAdvCustomize
         var gStr = args[1];
         var bStr = args[2];
         var aStr = args[3];
-        if (!float.TryParse(rStr, out r))
+        if (!float.TryParse(rStr, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"[{tag}] 引数1<{rStr}>は数字ではありません");
         }
-        if (!float.TryParse(gStr, out g))
+        if (!float.TryParse(gStr, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"[{tag}] 引数2<{gStr}>は数字ではありません");
         }
-        if (!float.TryParse(bStr, out b))
+        if (!float.TryParse(bStr, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"[{tag}] 引数3<{bStr}>は数字ではありません");
         }
-        if (!float.TryParse(aStr, out a))
+        if (!float.TryParse(aStr, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"[{tag}] 引数4<{aStr}>は数字ではありません");
         }
@@ -130,23 +131,23 @@ public class AdvBackgroundCustomize : MonoBehaviour, IAdvCustomize
         var bStr = args[2];
         var aStr = args[3];
         var durationStr = args[4];
-        if (!float.TryParse(rStr, out r))
+        if (!float.TryParse(rStr, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"[{tag}] 引数1<{rStr}>は数字ではありません");
         }
-        if (!float.TryParse(gStr, out g))
+        if (!float.TryParse(gStr, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"[{tag}] 引数2<{gStr}>は数字ではありません");
         }
-        if (!float.TryParse(bStr, out b))
+        if (!float.TryParse(bStr, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"[{tag}] 引数3<{bStr}>は数字ではありません");
         }
-        if (!float.TryParse(aStr, out a))
+        if (!float.TryParse(aStr, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"[{tag}] 引数4<{aStr}>は数字ではありません");
         }
-        if (!float.TryParse(durationStr, out duration))
+        if (!float.TryParse(durationStr, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError($"[{tag}] 引数5<{durationStr}>は数字ではありません");
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -113,23 +114,23 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
         var aStr = args[4];
         var timeStr = args[5];
 
-        if (!float.TryParse(rStr, out r))
+        if (!float.TryParse(rStr, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"引数1<{rStr}>は数字ではありません");
         }
-        if (!float.TryParse(gStr, out g))
+        if (!float.TryParse(gStr, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"引数2<{gStr}>は数字ではありません");
         }
-        if (!float.TryParse(bStr, out b))
+        if (!float.TryParse(bStr, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"引数3<{bStr}>は数字ではありません");
         }
-        if (!float.TryParse(aStr, out a))
+        if (!float.TryParse(aStr, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"引数4<{aStr}>は数字ではありません");
         }
-        if (!float.TryParse(timeStr, out time))
+        if (!float.TryParse(timeStr, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
         {
             Debug.LogError($"引数5<{timeStr}>は数字ではありません");
         }
@@ -164,19 +165,19 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
         var bStr = args[3];
         var aStr = args[4];
 
-        if (!float.TryParse(rStr, out r))
+        if (!float.TryParse(rStr, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"引数1<{rStr}>は数字ではありません");
         }
-        if (!float.TryParse(gStr, out g))
+        if (!float.TryParse(gStr, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"引数2<{gStr}>は数字ではありません");
         }
-        if (!float.TryParse(bStr, out b))
+        if (!float.TryParse(bStr, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"引数3<{bStr}>は数字ではありません");
         }
-        if (!float.TryParse(aStr, out a))
+        if (!float.TryParse(aStr, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"引数4<{aStr}>は数字ではありません");
         }
@@ -218,11 +219,14 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
         _buttonInstanceMap[buttomName] = instance;
 
         // Keeps the map in step when a button is destroyed by other means. If the name has been
-        // reused, this also removes the newer entry.
+        // reused, the newer entry stays.
         instance.OnDestroyAsObservable()
             .Subscribe(_ =>
             {
-                _buttonInstanceMap.Remove(buttomName);
+                if (_buttonInstanceMap.TryGetValue(buttomName, out var current) && current == instance)
+                {
+                    _buttonInstanceMap.Remove(buttomName);
+                }
             });
     }
 

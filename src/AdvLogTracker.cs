@@ -36,8 +36,9 @@ public class AdvLogTracker : MonoBehaviour
 
     private void Start()
     {
-        // Entries already under this object are appended after entries added before Start.
-        _logElementList = _logElementList.Concat(GetComponentsInChildren<AdvLogElement>()).ToList();
+        // Entries already under this object are appended after entries added before Start; those
+        // added before Start are children too, and are kept once.
+        _logElementList = _logElementList.Concat(GetComponentsInChildren<AdvLogElement>()).Distinct().ToList();
     }
 
 

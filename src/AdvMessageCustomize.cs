@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -151,7 +152,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         // If the layer does not parse, TryParse leaves 0 and the area moves to the back. Fractions
         // are floored, so 2.7 gives sibling index 2.
         float layer = 0;
-        if (!float.TryParse(layerString, out layer))
+        if (!float.TryParse(layerString, NumberStyles.Float, CultureInfo.InvariantCulture, out layer))
         {
             Debug.LogError($"layer<{layerString}> is not number");
         }
@@ -210,7 +211,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
         // A scale that does not parse becomes 0 and the area shrinks to nothing. Z stays 1.
         float scale = 1;
-        if (!float.TryParse(scaleString, out scale))
+        if (!float.TryParse(scaleString, NumberStyles.Float, CultureInfo.InvariantCulture, out scale))
         {
             Debug.LogError($"scale<{scaleString}> is not number");
         }
@@ -239,7 +240,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         string scaleString = args[1];
 
         float scale = 1;
-        if (!float.TryParse(scaleString, out scale))
+        if (!float.TryParse(scaleString, NumberStyles.Float, CultureInfo.InvariantCulture, out scale))
         {
             Debug.LogError($"scale<{scaleString}> is not number");
         }
@@ -247,7 +248,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         string durationString = args[2];
 
         float duration = 0;
-        if (!float.TryParse(durationString, out duration))
+        if (!float.TryParse(durationString, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError($"duration<{durationString}> is not number");
         }
@@ -298,23 +299,23 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         string durationArg = args[5];
 
 
-        if (!float.TryParse(rArg, out r))
+        if (!float.TryParse(rArg, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"引数1<{rArg}>は数字ではありません");
         }
-        if (!float.TryParse(gArg, out g))
+        if (!float.TryParse(gArg, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"引数2<{gArg}>は数字ではありません");
         }
-        if (!float.TryParse(bArg, out b))
+        if (!float.TryParse(bArg, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"引数3<{bArg}>は数字ではありません");
         }
-        if (!float.TryParse(aArg, out a))
+        if (!float.TryParse(aArg, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"引数4<{aArg}>は数字ではありません");
         }
-        if (!float.TryParse(durationArg, out duration))
+        if (!float.TryParse(durationArg, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError($"引数5<{durationArg}>は数字ではありません");
         }
@@ -348,7 +349,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
         string writeTimeArg = args[1];
         float writeTime;
-        if (!float.TryParse(writeTimeArg, out writeTime))
+        if (!float.TryParse(writeTimeArg, NumberStyles.Float, CultureInfo.InvariantCulture, out writeTime))
         {
             Debug.LogError($"writeTime<{writeTimeArg}>is not float");
             // Unlike the other commands, a bad value here stops the command and the write time is
@@ -376,19 +377,19 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         string aArg = args[4];
 
 
-        if (!float.TryParse(rArg, out r))
+        if (!float.TryParse(rArg, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError($"引数1<{rArg}>は数字ではありません");
         }
-        if (!float.TryParse(gArg, out g))
+        if (!float.TryParse(gArg, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError($"引数2<{gArg}>は数字ではありません");
         }
-        if (!float.TryParse(bArg, out b))
+        if (!float.TryParse(bArg, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError($"引数3<{bArg}>は数字ではありません");
         }
-        if (!float.TryParse(aArg, out a))
+        if (!float.TryParse(aArg, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError($"引数4<{aArg}>は数字ではありません");
         }
@@ -428,7 +429,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count > 1)
         {
             string fadeTimeArg = args[1];
-            if (!float.TryParse(fadeTimeArg, out fadeTime))
+            if (!float.TryParse(fadeTimeArg, NumberStyles.Float, CultureInfo.InvariantCulture, out fadeTime))
             {
                 Debug.LogError($"[FadeDestroyTextArea] 引数1 <{fadeTimeArg}>は数字ではありません");
             }
@@ -473,10 +474,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             textArea = _currentTextAreaExecuter;
         }
 
-        // With no id given, the key is looked up by value. The current area is always taken from
-        // the dictionary, so First() finds a key here.
-        string removeKey = _textAreaInstanceList.Where(m => m.Value == textArea).Select(m => m.Key).First();
-        _textAreaInstanceList.Remove(removeKey);
+        // With no id given, the key is looked up by value. An area whose id a later create took is
+        // no longer in the dictionary, so there is no key to remove.
+        string removeKey = _textAreaInstanceList.Where(m => m.Value == textArea).Select(m => m.Key).FirstOrDefault();
+        if (removeKey != null)
+        {
+            _textAreaInstanceList.Remove(removeKey);
+        }
         if (_currentTextAreaExecuter == textArea)
         {
             _currentTextAreaExecuter = null;
@@ -529,8 +533,11 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         _UnforcusAllTextArea();
         await _CreateTextAreaCommand(arg);
 
-        // If creation failed on bad arguments or a missing prefab, this lookup throws, because no
-        // checks run here.
+        // If creation failed on bad arguments or a missing prefab, nothing is focused.
+        if (arg.args.Count < 3 || !_textAreaInstanceList.ContainsKey(arg.args[0]))
+        {
+            return;
+        }
         var id = arg.args[0];
         var createds = _textAreaInstanceList[id];
         _currentTextAreaExecuter = createds;
@@ -559,7 +566,11 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         instance.transform.localPosition = pos;
         // New areas start at _defaultWriteTime (0.03 seconds) whatever the prefab has set.
         instance.advText.textWriter.writeTime = _defaultWriteTime;
-        // Reusing an id replaces the dictionary entry without destroying the old instance.
+        // Reusing an id destroys the old instance and replaces the dictionary entry.
+        if (_textAreaInstanceList.ContainsKey(id))
+        {
+            Destroy(_textAreaInstanceList[id].gameObject);
+        }
         _textAreaInstanceList[id] = instance;
     }
 
@@ -592,7 +603,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             float writeTime = 0f;
             // A second argument that does not parse still writes 0 into writeTime, since TryParse
             // sets its out value to 0 on failure.
-            if (!float.TryParse(writeTimeArg, out writeTime))
+            if (!float.TryParse(writeTimeArg, NumberStyles.Float, CultureInfo.InvariantCulture, out writeTime))
             {
                 Debug.LogError($"setWriteTime<{writeTimeArg}>is not float");
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
         Vector2 position = default;
         float xNumber = 0;
         float yNumber = 0;
-        if (float.TryParse(x, out xNumber))
+        if (float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out xNumber))
         {
             if (args.Count <= headIndex + 1)
             {
@@ -49,7 +50,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
             }
 
             var y = args[headIndex + 1];
-            if (!float.TryParse(y, out yNumber))
+            if (!float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out yNumber))
             {
                 Debug.LogError($"vector2.y argment<{y}> is not number");
                 return new Vector2(0, 0);
@@ -83,7 +84,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
         Vector2 position = default;
         float xNumber = 0;
         float yNumber = 0;
-        if (float.TryParse(x, out xNumber))
+        if (float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out xNumber))
         {
             if (args.Count <= headIndex + 1)
             {
@@ -93,7 +94,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
             }
 
             var y = args[headIndex + 1];
-            if (!float.TryParse(y, out yNumber))
+            if (!float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out yNumber))
             {
                 endIndex = headIndex;
                 Debug.LogError($"vector2.y argment<{y}> is not number");
@@ -126,7 +127,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
     public float ArgToNumber(string from)
     {
         float number = 0;
-        if (!float.TryParse(from, out number))
+        if (!float.TryParse(from, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
         {
             if (!_defineNumberMap.ContainsKey(from))
             {
@@ -183,11 +184,11 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
         float xNumber = 0;
         float yNumber = 0;
         // A failed parse only logs; the value stays 0 and is still stored.
-        if (!float.TryParse(args[1], out xNumber))
+        if (!float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out xNumber))
         {
             Debug.LogError($" 引数1 x<{args[1]}>は数字ではありません");
         }
-        if (!float.TryParse(args[2], out yNumber))
+        if (!float.TryParse(args[2], NumberStyles.Float, CultureInfo.InvariantCulture, out yNumber))
         {
             Debug.LogError($" 引数2 y<{args[2]}>は数字ではありません");
         }
@@ -210,7 +211,7 @@ public class AdvRegistryCustomize : MonoBehaviour, IAdvCustomize
         string argVariableAssignment = args[0];
         string target = args[1];
         float number = 0;
-        if(!float.TryParse(target, out number))
+        if(!float.TryParse(target, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
         {
             Debug.LogError($" 引数1<{target}>は数字ではありません");
             return;

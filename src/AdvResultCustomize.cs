@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using UnityEngine.UI;
 using DG.Tweening;
 using UniRx;
@@ -187,27 +188,27 @@ public class AdvResultCustomize : MonoBehaviour
         string strAlpha = args[4];
         string strDuration = args[5];
         
-        if (!float.TryParse(strRed, out r))
+        if (!float.TryParse(strRed, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError("引数1<" + strRed + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strGreen, out g))
+        if (!float.TryParse(strGreen, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError("引数2<" + strGreen + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strBlue, out b))
+        if (!float.TryParse(strBlue, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError("引数3<" + strBlue + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strAlpha, out a))
+        if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError("引数4<" + strAlpha + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strDuration, out duration))
+        if (!float.TryParse(strDuration, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError("引数5<" + strDuration + ">は数字ではありません");
         }
@@ -249,22 +250,22 @@ public class AdvResultCustomize : MonoBehaviour
         string strBlue = args[3];
         string strAlpha = args[4];    
         
-        if (!float.TryParse(strRed, out red))
+        if (!float.TryParse(strRed, NumberStyles.Float, CultureInfo.InvariantCulture, out red))
         {
             Debug.LogError("引数1<" + strRed + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strGreen, out green))
+        if (!float.TryParse(strGreen, NumberStyles.Float, CultureInfo.InvariantCulture, out green))
         {
             Debug.LogError("引数2<" + strGreen + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strBlue, out blue))
+        if (!float.TryParse(strBlue, NumberStyles.Float, CultureInfo.InvariantCulture, out blue))
         {
             Debug.LogError("引数3<" + strBlue + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strAlpha, out alpha))
+        if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
         {
             Debug.LogError("引数4<" + strAlpha + ">は数字ではありません");
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using UnityEngine.UI;
 using DG.Tweening;
 using UniRx;
@@ -130,7 +131,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
 
         string strLayer = args[1];
         float layer = 0.0f;
-        if (!float.TryParse(strLayer, out layer))
+        if (!float.TryParse(strLayer, NumberStyles.Float, CultureInfo.InvariantCulture, out layer))
         {
             Debug.LogError("layer<" + strLayer + "> is not number");
         }
@@ -174,13 +175,13 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
         
         float scale = 1.0f;
-        if (!float.TryParse(strScale, out scale))
+        if (!float.TryParse(strScale, NumberStyles.Float, CultureInfo.InvariantCulture, out scale))
         {
             Debug.LogError("scale<" + strScale + "> is not number");
         }
         
         float duration = 0.0f;
-        if (!float.TryParse(strDuration, out duration))
+        if (!float.TryParse(strDuration, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError("duration<" + strDuration + "> is not number");
         }
@@ -236,18 +237,21 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         // 既に存在したら今あるものを削除する.
         if (_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Destroy(_spriteObjectInstanceMap[objectName]);
+            Destroy(_spriteObjectInstanceMap[objectName].gameObject);
         }
 
         _spriteObjectInstanceMap[objectName] = obj;
 
 
 
-        // 削除されたら管理から消す.
+        // 削除されたら管理から消す. A newer sprite under the same name keeps its entry.
         obj.OnDestroyAsObservable()
            .Subscribe(_ =>
            {
-               _spriteObjectInstanceMap.Remove(objectName);
+               if (_spriteObjectInstanceMap.TryGetValue(objectName, out var current) && current == obj)
+               {
+                   _spriteObjectInstanceMap.Remove(objectName);
+               }
            });
     }
     
@@ -279,27 +283,27 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         string strAlpha = args[4];
         string strDuration = args[5];
         
-        if (!float.TryParse(strRed, out r))
+        if (!float.TryParse(strRed, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
         {
             Debug.LogError("引数1<" + strRed + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strGreen, out g))
+        if (!float.TryParse(strGreen, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
         {
             Debug.LogError("引数2<" + strGreen + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strBlue, out b))
+        if (!float.TryParse(strBlue, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
         {
             Debug.LogError("引数3<" + strBlue + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strAlpha, out a))
+        if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out a))
         {
             Debug.LogError("引数4<" + strAlpha + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strDuration, out duration))
+        if (!float.TryParse(strDuration, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
         {
             Debug.LogError("引数5<" + strDuration + ">は数字ではありません");
         }
@@ -340,22 +344,22 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         string strBlue = args[3];
         string strAlpha = args[4];    
         
-        if (!float.TryParse(strRed, out red))
+        if (!float.TryParse(strRed, NumberStyles.Float, CultureInfo.InvariantCulture, out red))
         {
             Debug.LogError("引数1<" + strRed + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strGreen, out green))
+        if (!float.TryParse(strGreen, NumberStyles.Float, CultureInfo.InvariantCulture, out green))
         {
             Debug.LogError("引数2<" + strGreen + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strBlue, out blue))
+        if (!float.TryParse(strBlue, NumberStyles.Float, CultureInfo.InvariantCulture, out blue))
         {
             Debug.LogError("引数3<" + strBlue + ">は数字ではありません");
         }
         
-        if (!float.TryParse(strAlpha, out alpha))
+        if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
         {
             Debug.LogError("引数4<" + strAlpha + ">は数字ではありません");
         }
@@ -390,7 +394,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         string charaName = args[0];
         string strAlpha = args[1];
         
-        if (!float.TryParse(strAlpha, out alpha))
+        if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
         {
             Debug.LogError("引数2<" + strAlpha + ">は数字ではありません");
         }

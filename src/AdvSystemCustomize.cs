@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -121,6 +122,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count < 4)
         {
             Debug.LogError("[IfNumberJump] ArgumentException");
+            return;
         }
 
         string from1 = args[0];
@@ -188,6 +190,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count < 4)
         {
             Debug.LogError("[IfStringJump] ArgumentException");
+            return;
         }
 
         string from1 = args[0];
@@ -279,7 +282,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count >= 1)
         {
             var raw = args[0];
-            if (!float.TryParse(raw, out time))
+            if (!float.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
             {
                 Debug.LogError($"[FadeIn] 引数1<{raw}>は数字ではありません");
             }
@@ -294,10 +297,10 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
             }
         }
 
-        // In None mode no fade is started at all; only Wait runs the fade and waits for it.
+        // In None mode the fade starts and the command goes on; Wait runs the fade and waits for it.
         if (waitMode == WaitMode.None)
         {
-            return;
+            FaderCanvas.FadeIn(time).Forget();
         }
         else
         if (waitMode == WaitMode.Wait)
@@ -314,7 +317,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count >= 1)
         {
             var raw = args[0];
-            if (!float.TryParse(raw, out time))
+            if (!float.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
             {
                 Debug.LogError($"[FadeOut] 引数1<{raw}>は数字ではありません");
             }
@@ -331,7 +334,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
 
         if (waitMode == WaitMode.None)
         {
-            return;
+            FaderCanvas.FadeOut(time).Forget();
         }
         else
         if (waitMode == WaitMode.Wait)
@@ -346,6 +349,7 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count < 1)
         {
             Debug.LogError("[TransitionScene] 引数が少なすぎます");
+            return;
         }
 
         string nextScene = args[0];

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -525,7 +526,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         if (args.Count >= 3)
         {
             string overTimeStr = arg.args[2];
-            if (!float.TryParse(overTimeStr, out overTime))
+            if (!float.TryParse(overTimeStr, NumberStyles.Float, CultureInfo.InvariantCulture, out overTime))
             {
                 Debug.LogError("maxCallCount<" + overTimeStr + "> is not float");
                 return;
@@ -536,7 +537,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         if (args.Count >= 4)
         {
             string waitTimeMin = arg.args[3];
-            if (!float.TryParse(waitTimeMin, out viewWaitRangeMin))
+            if (!float.TryParse(waitTimeMin, NumberStyles.Float, CultureInfo.InvariantCulture, out viewWaitRangeMin))
             {
                 Debug.LogError("maxCallCount<" + waitTimeMin + "> is not float");
                 return;
@@ -547,7 +548,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         if (args.Count >= 5)
         {
             string waitTimeMax = arg.args[4];
-            if (!float.TryParse(waitTimeMax, out viewWaitRangeMax))
+            if (!float.TryParse(waitTimeMax, NumberStyles.Float, CultureInfo.InvariantCulture, out viewWaitRangeMax))
             {
                 Debug.LogError("maxCallCount<" + waitTimeMax + "> is not float");
                 return;

@@ -42,7 +42,7 @@ public class ArsWorkSceneInitializer : MonoBehaviour
             fadeInTween.Kill();
             DOTween.To(() => _bgm.volume, (volume) => _bgm.SetVolume(volume), 0, 0.5f).SetEase(Ease.InOutSine).AddTo(this)
             .OnComplete(() => _bgm.Dispose());
-        });
+        }).AddTo(this);
     }
     async UniTask _OnEndGame()
     {

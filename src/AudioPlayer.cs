@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
@@ -126,8 +127,9 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (argments.Count < 1)
 				{
 					Debug.LogError("[AudioPlayer.SetVolume] 引数が少なすぎます");
+					break;
 				}
-				if (!float.TryParse(argments[0], out volume))
+				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out volume))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のVolumeは数字である必要があります");
 				}
@@ -141,12 +143,13 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (argments.Count < 2)
 				{
 					Debug.LogError("[AudioPlayer.Fade] 引数が少なすぎます");
+					break;
 				}
-				if (!float.TryParse(argments[0], out volume))
+				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out volume))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のVolumeは数字である必要があります");
 				}
-				if (!float.TryParse(argments[1], out time))
+				if (!float.TryParse(argments[1], NumberStyles.Float, CultureInfo.InvariantCulture, out time))
 				{
 					Debug.LogError("[AudioPlayer] 引数2のTimeは数字である必要があります");
 				}
@@ -159,8 +162,9 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (argments.Count < 1)
 				{
 					Debug.LogError("[AudioPlayer.FadeOutDispose] 引数が少なすぎます");
+					break;
 				}
-				if (!float.TryParse(argments[0], out time))
+				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out time))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のTimeは数字である必要があります");
 				}
@@ -269,6 +273,12 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 
 		_onDisposeSubject.OnNext(Unit.Default);
 
+		// A running volume tween would go on writing to the destroyed source.
+		if (_volumeTween != null)
+		{
+			_volumeTween.Kill();
+		}
+
 		Destroy(_source);
 		Destroy(this);
 	}
@@ -283,7 +293,7 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 
 		bool isDone = false;
 
-		_onEndSubject
+		var endDisposable = _onEndSubject
 		.Subscribe(
 			_ => 
 			{
@@ -291,9 +301,11 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 			}
 		);
 
+		// A player started with Play has no end event: it has ended once its source stops playing.
 		await UniTask.WaitUntil(() => {
-			return isDone;
+			return isDone || !_source.isPlaying;
 		}, PlayerLoopTiming.Update);
+		endDisposable.Dispose();
 	}
 
 	/// <summary> OneShot再生 </summary>

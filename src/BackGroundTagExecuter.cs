@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -126,6 +127,8 @@ public class BackGroundTagExecuter : MonoBehaviour
             if (argments.Count < 1)
             {
                 Debug.LogError($"[{tag}] 引数が少なすぎます");
+                this._onPassSubject.OnNext(Unit.Default);
+                return;
             }
 
             var imageName = argments[0];
@@ -156,6 +159,8 @@ public class BackGroundTagExecuter : MonoBehaviour
             if (argments.Count < 2)
             {
                 Debug.LogError($"[{tag}] 引数の数が足りません");
+                this._onPassSubject.OnNext(Unit.Default);
+                return;
             }
 
             var _itemCount = 0;
@@ -194,19 +199,21 @@ public class BackGroundTagExecuter : MonoBehaviour
             if (argments.Count < 2)
             {
                 Debug.LogError($"[{tag}] 引数の数が足りません");
+                this._onPassSubject.OnNext(Unit.Default);
+                return;
             }
 
             var _alpha = 0f;
             var _time = 0f;
             var _alphaString = argments[0];
             var _timeString = argments[1];
-            // Parsing uses the current culture, so the decimal separator follows the system
-            // locale; a failed parse leaves the value at 0.
-            if (!(float.TryParse(_alphaString, out _alpha)))
+            // Parsing uses the invariant culture, so the decimal separator is always a dot whatever
+            // the system locale; a failed parse leaves the value at 0.
+            if (!(float.TryParse(_alphaString, NumberStyles.Float, CultureInfo.InvariantCulture, out _alpha)))
             {
                 Debug.LogError($"[{tag}] 引数1<{_alphaString}>は数字ではありません");
             }
-            if (!(float.TryParse(_timeString, out _time)))
+            if (!(float.TryParse(_timeString, NumberStyles.Float, CultureInfo.InvariantCulture, out _time)))
             {
                 Debug.LogError($"[{tag}] 引数2<{_timeString}>は数字ではありません");
             }
@@ -233,6 +240,8 @@ public class BackGroundTagExecuter : MonoBehaviour
             if(argments.Count < 5)
             {
                 Debug.LogError($"[{tag}] 引数の数が足りません");
+                this._onPassSubject.OnNext(Unit.Default);
+                return;
             }
 
             var r = 0f;
@@ -245,23 +254,23 @@ public class BackGroundTagExecuter : MonoBehaviour
             var arg3 = argments[2];
             var arg4 = argments[3];
             var arg5 = argments[4];
-            if(!(float.TryParse(arg1, out r)))
+            if(!(float.TryParse(arg1, NumberStyles.Float, CultureInfo.InvariantCulture, out r)))
             {
                 Debug.LogError($"[{tag}] 引数1<{arg1}>は数字ではありません");
             }
-            if(!(float.TryParse(arg2, out g)))
+            if(!(float.TryParse(arg2, NumberStyles.Float, CultureInfo.InvariantCulture, out g)))
             {
                 Debug.LogError($"[{tag}] 引数2<{arg2}>は数字ではありません");
             }
-            if(!(float.TryParse(arg3, out b)))
+            if(!(float.TryParse(arg3, NumberStyles.Float, CultureInfo.InvariantCulture, out b)))
             {
                 Debug.LogError($"[{tag}] 引数3<{arg3}>は数字ではありません");
             }
-            if(!(float.TryParse(arg4, out a)))
+            if(!(float.TryParse(arg4, NumberStyles.Float, CultureInfo.InvariantCulture, out a)))
             {
                 Debug.LogError($"[{tag}] 引数4<{arg4}>は数字ではありません");
             }
-            if(!(float.TryParse(arg5, out duration)))
+            if(!(float.TryParse(arg5, NumberStyles.Float, CultureInfo.InvariantCulture, out duration)))
             {
                 Debug.LogError($"[{tag}] 引数5<{arg5}>は数字ではありません");
             }

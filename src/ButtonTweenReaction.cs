@@ -61,9 +61,9 @@ public class ButtonTweenReaction : MonoBehaviour
     // ボタン押下時
     private void _OnClickButton()
     {
-        // The previous punch is killed first so rapid clicks restart the bounce from the current
-        // scale instead of stacking two punches on the transform.
-        if (_tweener != null) { _tweener.Kill(); }
+        // The previous punch is completed first, back at its resting scale, so rapid clicks
+        // restart the bounce from there instead of stacking two punches on the transform.
+        if (_tweener != null) { _tweener.Kill(true); }
         _tweener = transform.DOPunchScale(_tweenScale, _duration, _vibrato, _elasticity)
             .SetEase(_easing);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
@@ -131,11 +132,14 @@ public class CharactorTagExcuter : MonoBehaviour
             if (!string.IsNullOrEmpty(name))
             {
                 // An existing entry with the same name is overwritten. The older viewer stays in
-                // the portrait list until it is disposed.
+                // the portrait list until it is disposed, and then leaves the name to the newer one.
                 _executer._tyranoExecuter.definedInstanceMap[name] = viewr;
                 viewr.onDisposeAsObservable.Subscribe(_ =>
                 {
-                    _executer._tyranoExecuter.definedInstanceMap.Remove(name);
+                    if (_executer._tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && current == viewr)
+                    {
+                        _executer._tyranoExecuter.definedInstanceMap.Remove(name);
+                    }
                 })
                     .AddTo(_disposable);
             }
@@ -263,23 +267,23 @@ public class CharactorTagExcuter : MonoBehaviour
                     aStr = argments[3];
                     timeStr = argments[4];
 
-                    if (!float.TryParse(rStr, out r))
+                    if (!float.TryParse(rStr, NumberStyles.Float, CultureInfo.InvariantCulture, out r))
                     {
                         Debug.LogError($"[SpriteViewer.FadeColor] 引数1<{rStr}>は数字ではありません");
                     }
-                    if (!float.TryParse(gStr, out g))
+                    if (!float.TryParse(gStr, NumberStyles.Float, CultureInfo.InvariantCulture, out g))
                     {
                         Debug.LogError($"[SpriteViewer.FadeColor] 引数2<{gStr}>は数字ではありません");
                     }
-                    if (!float.TryParse(bStr, out b))
+                    if (!float.TryParse(bStr, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
                     {
                         Debug.LogError($"[SpriteViewer.FadeColor] 引数3<{bStr}>は数字ではありません");
                     }
-                    if (!float.TryParse(aStr, out alpha))
+                    if (!float.TryParse(aStr, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
                     {
                         Debug.LogError($"[SpriteViewer.FadeColor] 引数4<{aStr}>は数字ではありません");
                     }
-                    if (!float.TryParse(timeStr, out time))
+                    if (!float.TryParse(timeStr, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
                     {
                         Debug.LogError($"[SpriteViewer.FadeColor] 引数5<{timeStr}>は数字ではありません");
                     }
@@ -296,7 +300,7 @@ public class CharactorTagExcuter : MonoBehaviour
                     alphaStr = argments[0];
                     alpha = 1f;
 
-                    if (!float.TryParse(alphaStr, out alpha))
+                    if (!float.TryParse(alphaStr, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
                     {
                         Debug.LogError($"[SpriteViewer.SetAlpha] <{alphaStr}>は数字ではありません");
                     }
@@ -325,12 +329,12 @@ public class CharactorTagExcuter : MonoBehaviour
                         return;
                     }
 
-                    if (!float.TryParse(argments[0], out alpha))
+                    if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
                     {
                         Debug.LogError($"[SpriteViewer.Fade] 引数1のalphaは数字である必要があります");
                     }
 
-                    if (!float.TryParse(argments[1], out time))
+                    if (!float.TryParse(argments[1], NumberStyles.Float, CultureInfo.InvariantCulture, out time))
                     {
                         Debug.LogError($"[SpriteViewer.Fade] 引数2のTimeは数字である必要があります");
                     }

@@ -49,7 +49,7 @@ public class EndingChapterGroupView : MonoBehaviour , IChapterGroup
         {
             for (int i = 0; i < _chapterViewList.Count; i++)
             {
-                _chapterViewList[i].enabled = false;
+                if (_chapterViewList[i] != null) _chapterViewList[i].enabled = false;
             }
 
             return;
@@ -66,7 +66,7 @@ public class EndingChapterGroupView : MonoBehaviour , IChapterGroup
 
         for (int i = 0; i < _chapterViewList.Count; i++)
         {
-            _chapterViewList[i].enabled = contained.Contains(i);
+            if (_chapterViewList[i] != null) _chapterViewList[i].enabled = contained.Contains(i);
         }
     }
 }

@@ -25,13 +25,14 @@ public class FontLocalization : MonoBehaviour
         _text = GetComponent<Text>();
         if(!_text) Debug.LogError("_text is not found");;
 
+        // The fallback becomes the first list entry, replacing the serialized value, before the
+        // first language is applied.
+        _defaultFont = _fontList.FirstOrDefault();
+
         // The language value is used as an index into _fontList.
         ScenarioHierarchy.langageTypeRp
         .Subscribe(_OnChangeLangageType)
         .AddTo(this);
-
-        // The fallback becomes the first list entry, replacing the serialized value.
-        _defaultFont = _fontList.FirstOrDefault();
     }
 
     private void _OnChangeLangageType(LanguageType langageType)

@@ -70,7 +70,8 @@ public class GameSceneInitializer : MonoBehaviour
                         // so the music never cuts off abruptly.
                         _bgm.Dispose();
                     });
-            });
+            })
+            .AddTo(this);
     }
 
     private void Update()

@@ -34,7 +34,7 @@ public class GhostQuestionObject
                 }
             }
             // Adds the last block when the text does not end with a blank line.
-            if (serifList.LastOrDefault() != serif)
+            if (!string.IsNullOrEmpty(serif))
             {
                 serifList.Add(serif);
             }

@@ -292,10 +292,12 @@ public class GhostTextArea : TextArea
             .AddTo(_buttonDisposable);
         });
 
+        // Dropped with the buttons' subscriptions when this question is answered or timed out.
         _onTimeOverSubject
         .Subscribe(_ => {
             _talkSEPlayer.Dispose();
-        });
+        })
+        .AddTo(_buttonDisposable);
 
         return WriteTimeLimitText(question.serif, overTime);
     }
@@ -447,9 +449,11 @@ public class GhostTextArea : TextArea
         _countDown.onEndCountDownAsObservable
         .First()
         .Subscribe(_ => {
+            // As with an answer, Focus calls during the close do nothing.
+            _dissapiering = true;
             CloseAsyncWithDissolve().Forget();
-            _buttonDisposable.Clear();
             _onTimeOverSubject.OnNext(Unit.Default);
+            _buttonDisposable.Clear();
 
             if(_cowntDownDisposable != null)
             {
@@ -572,10 +576,8 @@ public class GhostTextArea : TextArea
         // The color reaches _missDisappearColor halfway through the dissolve.
         var task1 = DOTween.To(() => _fadeColor,
         m => {
-            // The value is written before it is stored, so the material gets the value from the
-            // previous step, one step behind.
-            _backgroundImage.material.SetColor("_BaseColor",_fadeColor);
             _fadeColor = m;
+            _backgroundImage.material.SetColor("_BaseColor",_fadeColor);
         }, 
         _missDisappearColor,
         duration * 0.5f)
@@ -585,9 +587,9 @@ public class GhostTextArea : TextArea
         await DOTween.To(() => _dissolveAmpunt,
         m => {
 
-            _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmpunt);
-
             _dissolveAmpunt = m;
+
+            _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmpunt);
         }, 
         1.0f,
         duration)

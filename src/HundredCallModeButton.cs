@@ -26,6 +26,9 @@ public class HundredCallModeButton : MonoBehaviour
     // ボタンが押せるかどうか
     private bool _isButtonEnable = false;
 
+    // The text's own size, which the first-time styling enlarges.
+    private int _baseFontSize;
+
     void Awake()
     {
         // ボタンコンポーネント取得
@@ -42,6 +45,8 @@ public class HundredCallModeButton : MonoBehaviour
            {
                _HundredCallModeStart();
            }).AddTo(this);
+
+        _baseFontSize = _buttonText.fontSize;
 
         // With forced visibility the unlock check is skipped, so _isButtonEnable stays false and
         // Start and OnEnable draw the dimmed text.
@@ -69,9 +74,9 @@ public class HundredCallModeButton : MonoBehaviour
             {
                 // 触れたら解放する表示
                 _buttonText.color = _releasedColor;
-                // This scales the current size by 1.2, not a fixed base, so every call enlarges
-                // the text again; for example 30 becomes 36, then 43.
-                _buttonText.fontSize = (int)(_buttonText.fontSize * 1.2f);
+                // This scales the text's own size by 1.2, so a second call keeps it; for example 30
+                // becomes 36.
+                _buttonText.fontSize = (int)(_baseFontSize * 1.2f);
             }
         }
         else
@@ -83,7 +88,7 @@ public class HundredCallModeButton : MonoBehaviour
 
     /// <summary>
     /// OnEnable runs before Start on the first activation, so the first-time styling is applied
-    /// twice and the font grows twice.
+    /// twice, to the same size.
     /// </summary>
     private void OnEnable()
     {
@@ -93,7 +98,7 @@ public class HundredCallModeButton : MonoBehaviour
             {
                 // 触れたら解放する表示
                 _buttonText.color = _releasedColor;
-                _buttonText.fontSize = (int)(_buttonText.fontSize * 1.2f);
+                _buttonText.fontSize = (int)(_baseFontSize * 1.2f);
             }
         }
         else

@@ -24,13 +24,14 @@ public class ImageLocalization : MonoBehaviour
         _image = GetComponent<Image>();
         if(!_image) Debug.LogError("_image is not found");;
 
+        // The fallback becomes the first list entry, replacing the serialized value, before the
+        // first language is applied.
+        _defaultSprite = _spriteList.FirstOrDefault();
+
         // The language value is used as an index into _spriteList.
         ScenarioHierarchy.langageTypeRp
         .Subscribe(_OnChangeLangageType)
         .AddTo(this);
-
-        // The fallback becomes the first list entry, replacing the serialized value.
-        _defaultSprite = _spriteList.FirstOrDefault();
     }
 
     private void _OnChangeLangageType(LanguageType langageType)

@@ -30,13 +30,13 @@ public class LayoutSpacingLocalization : MonoBehaviour
 			Debug.LogError("_layoutGroup is not found");
 		}
 
+		// 基本の値, set before the first language is applied
+		_defaultSpace = _spaceList.FirstOrDefault();
+
 		ScenarioHierarchy
 		.langageTypeRp
 		.Subscribe(_OnChangeLangageType)
 		.AddTo(this);
-
-		// 基本の値
-		_defaultSpace = _spaceList.FirstOrDefault();
 	}
 
 	private void _OnChangeLangageType(LanguageType langageType)

@@ -498,10 +498,10 @@ public class MainChapterGroup : ChapterGroup
         var chapters = _chapterViewList.Concat<ISelectableChapter>(_sideChapterList).Concat(_endingChapterGroupView.chapterViewList).Concat(_resultChapterGroupViewList.SelectMany(m => m.chapterViewList));
         if (eventSystem && eventSystem.currentSelectedGameObject != null)
         {
-            // If the selected object is not a chapter, FirstOrDefault returns null, and calling
-            // GetComponent on it throws.
+            // If the selected object is not a chapter, FirstOrDefault returns null and no button is
+            // kept to select again.
             var _lastSelectGameObject = chapters.Where(m => m.gameObject == eventSystem.currentSelectedGameObject).Select(m => m.gameObject).FirstOrDefault();
-            this._lastSelectButton = _lastSelectGameObject.GetComponent<SighUIButton>();
+            this._lastSelectButton = _lastSelectGameObject == null ? null : _lastSelectGameObject.GetComponent<SighUIButton>();
             eventSystem.SetSelectedGameObject(null);
         }
         // Chapter buttons are disabled so navigation cannot reach them behind the dialog. Only

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -143,11 +144,14 @@ public class MessageTagExcuter : MonoBehaviour
         if (!String.IsNullOrEmpty(name))
         {
             // A repeated name overwrites the older map entry. When the older area is destroyed,
-            // its hook removes this name even though it now points at the new area.
+            // its hook leaves the name to the new area.
             _tyranoExecuter.definedInstanceMap[name] = textArea;
             textArea.OnDestroyAsObservable().Subscribe(_ =>
             {
-                _tyranoExecuter.definedInstanceMap.Remove(name);
+                if (_tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && current == textArea)
+                {
+                    _tyranoExecuter.definedInstanceMap.Remove(name);
+                }
             })
                 .AddTo(_disposable);
         }
@@ -196,8 +200,11 @@ public class MessageTagExcuter : MonoBehaviour
 
         public override void Execute(List<string> argments, string name)
         {
-            // There is no null check, so r with no target text area throws.
-            _executer._targetTextArea.AddNewLine();
+            // With no target text area there is no line to break, and the tag passes.
+            if (_executer._targetTextArea != null)
+            {
+                _executer._targetTextArea.AddNewLine();
+            }
             _onPassSubject.OnNext(Unit.Default);
         }
     }
@@ -219,7 +226,10 @@ public class MessageTagExcuter : MonoBehaviour
                 .First()
                 .Subscribe(_ =>
                 {
-                    _executer._targetTextArea.ClearMessage();
+                    if (_executer._targetTextArea != null)
+                    {
+                        _executer._targetTextArea.ClearMessage();
+                    }
                     _onPassSubject.OnNext(Unit.Default);
                 });
         }
@@ -239,7 +249,10 @@ public class MessageTagExcuter : MonoBehaviour
 
         public override void Execute(List<string> argments, string name)
         {
-            _executer._targetTextArea.ClearMessage();
+            if (_executer._targetTextArea != null)
+            {
+                _executer._targetTextArea.ClearMessage();
+            }
             _onPassSubject.OnNext(Unit.Default);
         }
     }
@@ -385,21 +398,22 @@ public class MessageTagExcuter : MonoBehaviour
                     textAreaSetting = setting;
                 }
 
-                // Unlike SetTextArea, there is no key check here, so an undeclared position throws
-                // KeyNotFoundException and pass never fires.
-                var targetPosition = _executer._tyranoExecuter.definedPositionMap[posKey];
-                pos = targetPosition;
+                // As in SetTextArea, an undeclared position is logged and the default is kept.
+                if (!_executer._tyranoExecuter.definedPositionMap.ContainsKey(posKey))
+                {
+                    Debug.LogError($"[{tag}] 引数2<{posKey}>の座標は宣言されていません");
+                }
+                else
+                {
+                    var targetPosition = _executer._tyranoExecuter.definedPositionMap[posKey];
+                    pos = targetPosition;
+                }
             }
 
             var textArea = _executer._CreateTyranoTextArea(name);
             textArea.textAreaSetting = textAreaSetting;
             textArea.rectTransform.localPosition = pos;
-            // This also disposes the current target, so in this code AddTextArea replaces the old
-            // area just as SetTextArea does.
-            if (_executer._targetTextArea)
-            {
-                _executer._targetTextArea.Dispose();
-            }
+            // Unlike SetTextArea, the current target is kept on screen beside the new area.
             _executer._targetTextArea = textArea;
 
             _onPassSubject.OnNext(Unit.Default);
@@ -449,7 +463,7 @@ public class MessageTagExcuter : MonoBehaviour
             if (argments.Count > 1)
             {
                 var writeTimeString = argments[1];
-                if (!float.TryParse(writeTimeString, out writeTime))
+                if (!float.TryParse(writeTimeString, NumberStyles.Float, CultureInfo.InvariantCulture, out writeTime))
                 {
                     Debug.LogError($"[{tag}] <{writeTimeString}>の第一引数 writeTime<{writeTime.ToString()}> は数値である必要があります");
                     message = $"<color=#ff0000> [message Error!!] </color>";

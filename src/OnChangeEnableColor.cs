@@ -38,16 +38,11 @@ public class OnChangeEnableColor : MonoBehaviour
 			Debug.LogError("_graphic is not valid");
 		}
 
-		// Colour follows the target's own enable and disable events; the subscriptions end when
-		// this component is destroyed.
-		_target.OnEnableAsObservable().Subscribe(_ => 
-		{ 
-			_graphic.color = _enableColor; 
-		}).AddTo(this);
-
-		_target.OnDisableAsObservable().Subscribe(_ =>
+		// Colour follows whether the target itself is active and enabled, checked each frame; the
+		// subscription ends when this component is destroyed.
+		_target.ObserveEveryValueChanged(target => target.isActiveAndEnabled).Subscribe(isEnabled =>
 		{
-			_graphic.color = _disableColor;
+			_graphic.color = isEnabled ? _enableColor : _disableColor;
 		}).AddTo(this);
 
 		// Sets the starting colour now, since no enable event fires for a target that is already

@@ -47,7 +47,7 @@ public class SelectableScaleAnimator : SelectableAnimatorBase
         {
             // The scale is tweened on _scaleTarget but the rest scale comes from this object's
             // transform, so they should be the same object.
-            _tween = _scaleTarget.DOScale(_selectingScale, _duration)
+            _tween = _scaleTarget.DOScale(new Vector3(_selectingScale.x, _selectingScale.y, _scaleTarget.localScale.z), _duration)
                 .Play()
                 .AddTo(this);
         }
@@ -60,7 +60,7 @@ public class SelectableScaleAnimator : SelectableAnimatorBase
 
         if (_scaleTarget)
         {
-            _tween = _scaleTarget.DOScale(_deselectingScale, _duration)
+            _tween = _scaleTarget.DOScale(new Vector3(_deselectingScale.x, _deselectingScale.y, _scaleTarget.localScale.z), _duration)
                 .Play()
                 .AddTo(this);
         }

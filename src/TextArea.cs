@@ -112,8 +112,12 @@ public class TextArea : MonoBehaviour, IStringFunctionExecutable, IDisposable
 
     public TextAreaWriter WriteMessage(string message, float writeTime)
     {
-        // A new writer replaces the field, while any earlier writer keeps typing into the same
-        // Text.
+        // A new writer replaces the field; an earlier writer still typing into the same Text is
+        // stopped first.
+        if (_writer != null)
+        {
+            _writer.Dispose();
+        }
         _writer = new TextAreaWriter(_text, message);
         _writer.writeTime = writeTime;
         // Clears the field once this writer's whole message is out.

@@ -30,13 +30,13 @@ public class TextLineSpacingLocalization : MonoBehaviour
 			Debug.LogError("_image is not found");
 		}
 
+		// 基本の値, set before the first language is applied
+		_defaultLineSpacing = _lineSpacingList.FirstOrDefault();
+
 		ScenarioHierarchy
 		.langageTypeRp
 		.Subscribe(_OnChangeLangageType)
 		.AddTo(this);
-
-		// 基本の値
-		_defaultLineSpacing = _lineSpacingList.FirstOrDefault();
 	}
 
 	private void _OnChangeLangageType(LanguageType langageType)

@@ -30,7 +30,7 @@ public class TitleControl : MonoBehaviour
                 return;
             }
             _BgmFadeDestroy();
-        });
+        }).AddTo(this);
         _bgm.Play();
         // 初期選択の制御
         if (_firstSelectButton)

@@ -1,8 +1,10 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using Sigh;
 
 /// <summary>
 /// Button element a script drives by function name: "FadeColor" tweens the image colour, "Dispose"
@@ -87,28 +89,28 @@ public class TyranoButtonObject : MonoBehaviour, IStringFunctionExecutable, IDis
 
                 // A value that fails to parse is logged but still used as 0, so the fade still
                 // runs.
-                if(!float.TryParse(strNewR, out fNewR))
+                if(!float.TryParse(strNewR, NumberStyles.Float, CultureInfo.InvariantCulture, out fNewR))
                 {
                     Debug.LogError("[SpriteViewer.FadeColor] 引数1<" + strNewR + ">は数字ではありません");
                 }
 
-                if(!float.TryParse(strNewG, out fNewG))
+                if(!float.TryParse(strNewG, NumberStyles.Float, CultureInfo.InvariantCulture, out fNewG))
                 {
                     Debug.LogError("[SpriteViewer.FadeColor] 引数2<" + strNewG + ">は数字ではありません");
                 }
 
-                if(!float.TryParse(strNewB, out fNewB))
+                if(!float.TryParse(strNewB, NumberStyles.Float, CultureInfo.InvariantCulture, out fNewB))
                 {
                     Debug.LogError("[SpriteViewer.FadeColor] 引数3<" + strNewB + ">は数字ではありません");
                 }
 
 
-                if(!float.TryParse(strNewA, out fNewA))
+                if(!float.TryParse(strNewA, NumberStyles.Float, CultureInfo.InvariantCulture, out fNewA))
                 {
                     Debug.LogError("[SpriteViewer.FadeColor] 引数4<" + strNewA + ">は数字ではありません");
                 }
 
-                if(!float.TryParse(strNewTime, out fNewTime))
+                if(!float.TryParse(strNewTime, NumberStyles.Float, CultureInfo.InvariantCulture, out fNewTime))
                 {
                     Debug.LogError("[SpriteViewer.FadeColor] 引数5<" + strNewTime + ">は数字ではありません");
                 }
@@ -151,6 +153,6 @@ public class TyranoButtonObject : MonoBehaviour, IStringFunctionExecutable, IDis
         // Tweens from the current colour; components are in Unity's 0-1 range, e.g.
         // "1","1","1","0","0.5" fades to transparent white over half a second. A time of 0 applies
         // the colour at once.
-        DOTween.To(() => _image.color,(Color color) => _image.color = color , new Color(r,g,b,a), time).SetEase(Ease.InOutSine);
+        DOTween.To(() => _image.color,(Color color) => _image.color = color , new Color(r,g,b,a), time).SetEase(Ease.InOutSine).AddTo(this);
     }
 }

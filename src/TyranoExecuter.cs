@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -313,7 +314,9 @@ public class TyranoExecuter : MonoBehaviour
         if (! _tyranoTagMap.ContainsKey(executeTagElement.tag))
         {
             Debug.LogError("tag<" + executeTagElement.tag + "> は存在しません");
-
+            // The unknown tag is skipped and the script goes on.
+            _ExecuteNext();
+            return;
         }
         var execute = _tyranoTagMap[executeTagElement.tag];
         // Subscribing must come before Execute, because most tags emit their pass synchronously
@@ -376,6 +379,8 @@ public class TyranoExecuter : MonoBehaviour
             if (!_executer._definedInstanceMap.ContainsKey(name))
             {
                 Debug.LogError("[" + tag + "] 変数名<" + name + ">は存在しません");
+                _onPassSubject.OnNext(Unit.Default);
+                return;
             }
             _executer._definedInstanceMap[name].ExecuteFunction(opt_argments, function);
 
@@ -410,11 +415,11 @@ public class TyranoExecuter : MonoBehaviour
             {
                 float x = 0;
                 float y = 0;
-                if (!float.TryParse(argments[0], out x))
+                if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
                 {
                     Debug.LogError("[" + tag + "] 引数1 x<" + argments[0] + ">は数字ではありません");
                 }
-                if (! float.TryParse(argments[1], out y))
+                if (! float.TryParse(argments[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
                 {
                     Debug.LogError("[" + tag + "] 引数1 y<" + argments[1] + ">は数字ではありません");
                 }
@@ -673,7 +678,7 @@ public class TyranoExecuter : MonoBehaviour
 
             float leftValue = 0;
             float rightValue = 0;
-            if (!float.TryParse(leftValueName, out leftValue))
+            if (!float.TryParse(leftValueName, NumberStyles.Float, CultureInfo.InvariantCulture, out leftValue))
             {
                 if (!_executer._definedFloatMap.ContainsKey(leftValueName))
                 {
@@ -681,7 +686,7 @@ public class TyranoExecuter : MonoBehaviour
                 }
                 leftValue = _executer._definedFloatMap[leftValueName];
             }
-            if (!float.TryParse(rightValueName, out rightValue))
+            if (!float.TryParse(rightValueName, NumberStyles.Float, CultureInfo.InvariantCulture, out rightValue))
             {
                 if (!_executer._definedFloatMap.ContainsKey(rightValueName))
                 {
@@ -736,6 +741,8 @@ public class TyranoExecuter : MonoBehaviour
                 if (defaineBookMark == null)
                 {
                     Debug.LogError("[" + tag + "] ジャンプブックマーク<" + executeJumpPoint + ">は存在しません");
+                    _onPassSubject.OnNext(Unit.Default);
+                    return;
                 }
                 List<TagElement> newExecuteQueue = new List<TagElement>();
                 // The bookmark element itself is included and runs first, passing at once.
@@ -843,6 +850,8 @@ public class TyranoExecuter : MonoBehaviour
                 if (defaineBookMark == null)
                 {
                     Debug.LogError("[" + tag + "] ジャンプブックマーク<" + executeJumpPoint + ">は存在しません");
+                    _onPassSubject.OnNext(Unit.Default);
+                    return;
                 }
                 List<TagElement> newExecuteQueue = new List<TagElement>();
                 for (int i = _executer._scenarioList.IndexOf(defaineBookMark); i < _executer._scenarioList.Count; i++)
@@ -884,6 +893,8 @@ public class TyranoExecuter : MonoBehaviour
             if (defaineBookMark == null)
             {
                 Debug.LogError("[" + tag + "] ジャンプブックマーク<" + jumpPoint + ">は存在しません");
+                _onPassSubject.OnNext(Unit.Default);
+                return;
             }
             List<TagElement> newExecuteQueue = new List<TagElement>();
             for(int i = _executer._scenarioList.IndexOf(defaineBookMark); i < _executer._scenarioList.Count; i++)
@@ -995,7 +1006,7 @@ public class TyranoExecuter : MonoBehaviour
             if (argments.Count >= 1)
             {
                 string fadeTimeString = argments[0];
-                if (! float.TryParse(fadeTimeString, out fadeTime))
+                if (! float.TryParse(fadeTimeString, NumberStyles.Float, CultureInfo.InvariantCulture, out fadeTime))
                 {
                     Debug.LogError("[" + tag + "] 引数1<" + fadeTimeString + ">は数字ではありません");
                 }
@@ -1047,7 +1058,7 @@ public class TyranoExecuter : MonoBehaviour
             if (argments.Count >= 1)
             {
                 string fadeTimeString = argments[0];
-                if (!float.TryParse(fadeTimeString, out fadeTime))
+                if (!float.TryParse(fadeTimeString, NumberStyles.Float, CultureInfo.InvariantCulture, out fadeTime))
                 {
                     Debug.LogError("[" + tag + "] 引数1<" + fadeTimeString + ">は数字ではありません");
                 }

@@ -11,11 +11,12 @@ namespace Model
 	{
 		public DateTime date
 		{
-			get => this._date;
+			get => new DateTime(this._date);
 		}
 
+		/// <summary> Ticks, since the engine's serializer does not store a DateTime. </summary>
 		[SerializeField]
-		private DateTime _date;
+		private long _date;
 		[SerializeField]
 		private string _scenarioName = "";
 	}

@@ -30,15 +30,19 @@ namespace Sigh.Input
 		#region unity methods
 
 		/// <summary>
-		/// With _onLoadActivate set, the first item is highlighted before any input is wired.
+		/// With _onLoadActivate set, the first item is highlighted in Start, once every element's
+		/// Awake has hidden its selector.
 		/// </summary>
-		private void Awake()
+		private void Start()
 		{
 			if (this._onLoadActivate)
 			{
 				this.Focus(null);
 			}
+		}
 
+		private void Awake()
+		{
 			// Only player 0's buttons drive this area.
 			this._rewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
 
@@ -109,10 +113,9 @@ namespace Sigh.Input
 			}
 			this._selectTarget = target;
 
-			Debug.Log($"Focus {this._selectTarget.gameObject.name}");
-
 			if (this._selectTarget)
 			{
+				Debug.Log($"Focus {this._selectTarget.gameObject.name}");
 				this._selectTarget.OnSelect(true);
 			}
 		}

@@ -126,7 +126,7 @@ namespace Telephone.ChapterHistory.View
             // mid-animation. If the await throws, the dropdown stays locked.
             _chapterGroupDropdown.enabled = false;
             _SetCurrentChapterGroup(ChapterGroupType.Main);
-            await _currentChapterGroup.ToNextScenarioAsync();
+            await _currentChapterGroup.ToNextScenarioAsync(token);
             _chapterGroupDropdown.enabled = true;
         }
 
@@ -134,7 +134,7 @@ namespace Telephone.ChapterHistory.View
         {
             _chapterGroupDropdown.enabled = false;
             _SetCurrentChapterGroup(ChapterGroupType.HundredCall);
-            await _currentChapterGroup.ToNextScenarioAsync();
+            await _currentChapterGroup.ToNextScenarioAsync(token);
             _chapterGroupDropdown.enabled = true;
         }
 
