@@ -1,5 +1,6 @@
 // The ADV engine: J8 text and message windows, J9 variables and flow, J14 skip, J15 backlog, J16 Test scene,
 // and the TextData parser rules they rest on.
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -74,6 +75,48 @@ public class AdvTests {
         Assert.True(GameObject.Find("Fader").GetComponent<Image>().color.a > 0.9f);
         play.Run("wait 3");
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void FadesWithoutWaitStartAndTheScriptGoesOn() {
+        using var play = Play.Scenario(Window + "[FadeOut(0.5)]Going on.[p][FadeIn(0.5)]Back.[l]");
+        Assert.Equal("Going on.", Play.message);
+        Assert.Equal(1f, GameObject.Find("Fader").GetComponent<Image>().color.a);
+        play.Run("mouse", "wait 1");
+        Assert.Equal("Back.", Play.message);
+        Assert.Equal(0f, GameObject.Find("Fader").GetComponent<Image>().color.a);
+    }
+
+    [Fact]
+    public void BadArgumentsAreLoggedAndTheScriptGoesOn() {
+        using var play = Play.Scenario(Window +
+            "[Message.CreateAndFocus(x, nowindow, 0, 0)][Message.CreateAndFocus][IfNumberJump(a, <)][IfStringJump(a)][TransitionScene]" +
+            "[Charactor.Create(c, nobody, 0, 0)][Charactor.Create(g, girl, 0, 0)][Charactor.TweenScale(g, 1, 1)][Charactor.TweenMove(g, 1, 1)]After.[l]");
+        Assert.Equal("After.", Play.message);
+        Assert.DoesNotContain("exception:", play.output.ToString());
+        Assert.Contains("error: prefab<nobody>は存在しません", play.output.ToString());
+    }
+
+    [Fact]
+    public void ReusedWindowIdReplacesTheOldWindow() {
+        using var play = Play.Scenario(Window + "[Message.Create(main, monologue, 0, 0)][Message.Destroy][Message.Focus(main)]Kept.[l]");
+        Assert.DoesNotContain("exception:", play.output.ToString());
+        Assert.Equal("monologue(Clone)", Object.FindObjectsOfType<TextAreaExecuter>().Single().name);
+        Assert.Equal("Kept.", Play.message);
+    }
+
+    [Fact]
+    public void ScriptNumbersReadAlikeOnACommaDecimalSystem() {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            using var play = Play.Scenario(Window + "[Message.SetWriteTime(main, 0.02)][Background.TweenColor(1, 0.5, 0, 1, 1.5)]Typed quickly.[l]");
+            play.Run("wait 2");
+            Assert.Equal(new Color(1, 0.5f, 0, 1), GameObject.Find("Background").GetComponent<Image>().color);
+            Assert.Equal("Typed quickly.", Play.message);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
