@@ -17,6 +17,7 @@ public class MenuTests {
         Assert.Equal(1f, scenario.GetComponentsInChildren<Image>().Single(i => i.name == "HighLight").color.a, 2);
         Assert.Equal(20f, scenario.GetComponent<LayoutElement>().minWidth, 1);
         Assert.Equal(1.1f, scenario.transform.localScale.x, 2);
+        Assert.Equal(1f, scenario.transform.localScale.z);
         Assert.Equal(0f, GameObject.Find("StartButton").GetComponentsInChildren<Image>().Single(i => i.name == "HighLight").color.a, 2);
 
         play.Run("select OptionButton", "press UISubmit", "wait 0.5");
@@ -49,6 +50,9 @@ public class MenuTests {
         Assert.NotEqual(1f, option.localScale.x, 3);
         play.Run("wait 1");
         Assert.InRange(option.localScale.x, 1f, 1.1f);
+        var rest = option.localScale;
+        play.Run("click OptionButton", "wait 0.1", "click OptionButton", "wait 1");
+        Assert.Equal(rest.x, option.localScale.x, 3);
     }
 
     [Fact]
