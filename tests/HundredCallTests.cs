@@ -21,7 +21,10 @@ public class HundredCallTests {
         SaveInspector.model.endingRankList.Add(RankType.B);
         SaveInspector.Save();
         Play.WriteScenario(play.dataPath, "English", "hundred_intro", "[Message.CreateAndFocus(main, window, 0, -300)]Intro.[l]");
-        play.Start().Run("wait 5", "click HundredCallButton", "wait 3");
+        play.Start().Run("wait 5");
+        var labelSize = GameObject.Find("TestButton").GetComponentInChildren<Text>().fontSize;
+        Assert.Equal((int)(labelSize * 1.2f), GameObject.Find("HundredCallButton").GetComponentInChildren<Text>().fontSize);
+        play.Run("click HundredCallButton", "wait 3");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
         Assert.Equal("Intro.", Play.message);
         Assert.False(SaveInspector.model.firstHundredCallMode);

@@ -1,5 +1,7 @@
 // J21 phone-connect work with the mouse, J22 with a gamepad, J23 the ArsWork variant, and the game's rules.
+using System.Collections.Generic;
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -49,9 +51,12 @@ public class WorkGameTests {
     [Fact]
     public void UnansweredCallsTimeOutAsMisses() {
         using var play = Work(difficulty: "0, 3, 2, 0.5, 0.5");
+        var closing = new List<bool>();
+        foreach (var bubble in Object.FindObjectsOfType<GhostTextArea>()) bubble.onTimeOverAsObservable.Subscribe(_ => closing.Add(bubble.dissapiering));
         play.Run("wait 25");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
         Assert.Equal(3, ScenarioHierarchy.lastMiss);
+        Assert.Equal(new[] { true, true, true }, closing);
     }
 
     [Fact]
