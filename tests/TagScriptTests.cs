@@ -75,6 +75,34 @@ public class TagScriptTests {
     }
 
     [Fact]
+    public void TextAreasAreAddedKeepTheirNamesAndTagsWithoutATargetPass() {
+        using var play = Tutorial("[DefinePosition(center) 0, 100][DefinePosition(top) 0, -200][r][ct][p]\n" +
+            "[SetTextArea(main) default, center]One.[l][SetTextArea(main) default, center]Two.[l][ExecuteFunction(main) Play]\n" +
+            "[AddTextArea(side) default, nowhere][AddTextArea(side2) default, top]Three.[l]");
+        play.Run("mouse", "wait 1", "mouse", "wait 1", "mouse", "wait 1");
+        var output = play.output.ToString();
+        Assert.DoesNotContain("exception:", output);
+        Assert.DoesNotContain("変数名<main>は存在しません", output);
+        var areas = Object.FindObjectsOfType<TextArea>().Select(a => a.GetComponentInChildren<Text>().text).ToList();
+        Assert.Equal(3, areas.Count);
+        Assert.Contains("Three.", areas);
+    }
+
+    [Fact]
+    public void ScriptNumbersReadAlikeOnACommaDecimalSystem() {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try {
+            using var play = Tutorial(Setup + "[CreateCharacter(girl) center, girl_normal][ExecuteFunction(girl) SetAlpha, 0.5][BackGroundBlind 0.5, 0.2]Set.[l]");
+            play.Run("wait 1");
+            Assert.Equal(0.5f, GameObject.Find("TyranoCharactor(Clone)").GetComponent<Image>().color.a);
+            Assert.Equal(0.5f, GameObject.Find("Blind").GetComponent<Image>().color.a, 2);
+        } finally {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void ParserSplitsTagsNamesArgumentsTextAndComments() {
         var executer = new GameObject("parser").AddComponent<TyranoExecuter>().Set("_defaultTag", "message");
         var list = executer.ConvertToExecutableList(new System.Collections.Generic.List<string> {
