@@ -148,7 +148,7 @@ public class MessageTagExcuter : MonoBehaviour
             _tyranoExecuter.definedInstanceMap[name] = textArea;
             textArea.OnDestroyAsObservable().Subscribe(_ =>
             {
-                if (_tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && current == textArea)
+                if (_tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && ReferenceEquals(current, textArea))
                 {
                     _tyranoExecuter.definedInstanceMap.Remove(name);
                 }
