@@ -132,6 +132,7 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out volume))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のVolumeは数字である必要があります");
+					volume = 1;
 				}
 				SetVolume(volume);
 			}
@@ -148,10 +149,12 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out volume))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のVolumeは数字である必要があります");
+					volume = 1;
 				}
 				if (!float.TryParse(argments[1], NumberStyles.Float, CultureInfo.InvariantCulture, out time))
 				{
 					Debug.LogError("[AudioPlayer] 引数2のTimeは数字である必要があります");
+					time = 1;
 				}
 				VolumeTween(volume, time);
 			}
@@ -167,6 +170,7 @@ public class AudioPlayer : MonoBehaviour, IStringFunctionExecutable, IDisposable
 				if (!float.TryParse(argments[0], NumberStyles.Float, CultureInfo.InvariantCulture, out time))
 				{
 					Debug.LogError("[AudioPlayer] 引数1のTimeは数字である必要があります");
+					time = 1;
 				}
 				FadeOutDispose(time);
 			}

@@ -303,6 +303,7 @@ public class CharactorTagExcuter : MonoBehaviour
                     if (!float.TryParse(alphaStr, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
                     {
                         Debug.LogError($"[SpriteViewer.SetAlpha] <{alphaStr}>は数字ではありません");
+                        alpha = 1f;
                     }
                     SetAlpha(alpha);
                     break;
