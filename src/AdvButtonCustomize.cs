@@ -215,7 +215,11 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
         var instance = GameObject.Instantiate(_buttonPrefab, _objectParent);
         instance.image.sprite = sprite;
         instance.image.rectTransform.localPosition = pos;
-        // A repeated name overwrites the entry; the earlier instance stays in the scene.
+        // A repeated name destroys the earlier instance and overwrites the entry.
+        if (_buttonInstanceMap.ContainsKey(buttomName))
+        {
+            Destroy(_buttonInstanceMap[buttomName].gameObject);
+        }
         _buttonInstanceMap[buttomName] = instance;
 
         // Keeps the map in step when a button is destroyed by other means. If the name has been

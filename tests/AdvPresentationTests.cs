@@ -34,7 +34,7 @@ public class AdvPresentationTests {
     public void ReusedNamesReplaceTheOldObjectAndKeepTheNewEntry() {
         using var play = Play.Scenario(
             "[Charactor.Create(a, girl, 0, 0)][Charactor.Create(a, girl, 100, 0)][Sprite.Create(s, phone, 0, 0)][Sprite.Create(s, letter, 0, 0)]" +
-            "[Button.Create(b, choice_yes, 0, 0)][Charactor.Destroy(a)][Charactor.Create(a, girl, 50, 0)][Sprite.Destroy(s)][Sprite.Create(s, phone, 5, 0)]" +
+            "[Button.Create(b, choice_yes, 0, 0)][Button.Create(b, choice_yes, 0, 0)][Charactor.Destroy(a)][Charactor.Create(a, girl, 50, 0)][Sprite.Destroy(s)][Sprite.Create(s, phone, 5, 0)]" +
             "[Button.Destroy(b)][Button.Create(b, choice_no, 0, 0)][Wait(100)][Charactor.Hide(a)][Sprite.SetAlpha(s, 0.5)][Button.SetColor(b, 1, 0, 0, 1)][Wait(5000)]");
         Assert.DoesNotContain("error:", play.output.ToString());
         Assert.Equal(new Vector3(50, 0, 0), Only("girl(Clone)").transform.localPosition);
