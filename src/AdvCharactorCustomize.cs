@@ -45,7 +45,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         // already stored under the same key.
         _executer.commandMap["Charactor.Create"] = _CreateCommand;
         _executer.commandMap["Charactor.Hide"] = _HideCommand;
-        _executer.commandMap["Charactor.Show"] = _SowCommand;
+        _executer.commandMap["Charactor.Show"] = _ShowCommand;
         _executer.commandMap["Charactor.Focus"] = _FocusCommand;
         _executer.commandMap["Charactor.UnfocusAll"] = _UnfocusAllCommand;
         _executer.commandMap["Charactor.TweenColor"] = _ColorTweenCommand;
@@ -308,7 +308,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         _charactorInstanceMap[chara_name].image.color = new Color(0.5f, 0.5f, 0.5f, 1.0f);
     }
 
-    async UniTask _SowCommand(ICustomEventArgs arg)
+    async UniTask _ShowCommand(ICustomEventArgs arg)
     {
         // 0:名前
 
@@ -353,7 +353,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         }
 
         // Every character is dimmed first, so only the focused one ends up at full colour.
-        _UnforcusAllCharactor();
+        _UnfocusAllCharactor();
 
         var chara = _charactorInstanceMap[chara_name];
 
@@ -364,7 +364,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
 
     async UniTask _UnfocusAllCommand(ICustomEventArgs arg)
     {
-        _UnforcusAllCharactor();
+        _UnfocusAllCharactor();
     }
 
     async UniTask _ColorTweenCommand(ICustomEventArgs arg)
@@ -655,7 +655,7 @@ public class AdvCharactorCustomize : MonoBehaviour, IAdvCustomize
         _charactorInstanceMap[chara_name].SetEmotion(arg_texture_name);
     }
 
-    void _UnforcusAllCharactor()
+    void _UnfocusAllCharactor()
     {
         foreach (var i in _charactorInstanceMap)
         {
