@@ -104,7 +104,7 @@ public class AdvAudioCustomize : MonoBehaviour, IAdvCustomize
         }
 
         var targetName = args[0];
-        var playMode = _PlayMode.None;AudioPlayer audioPlayer;
+        var playMode = _PlayMode.None;
         var playerName = String.Empty;
         if (args.Count >= 2)
         {
@@ -116,7 +116,7 @@ public class AdvAudioCustomize : MonoBehaviour, IAdvCustomize
                 Debug.LogError($"option<{mode}> is not valid");
             }
         }
-        audioPlayer = await _CreateSoundPlay(targetName, playerName);
+        var audioPlayer = await _CreateSoundPlay(targetName, playerName);
         audioPlayer.SetLoop(false)
             .PlayOneShot(0ul)
             .AddTo(this);

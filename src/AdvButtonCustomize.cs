@@ -203,7 +203,7 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
             return;
         }
 
-        var buttomName = args[0];
+        var buttonName = args[0];
         var spriteName = args[1];
         var sprite = _GetSpriteFromName(spriteName);
         if (sprite == null)
@@ -216,20 +216,20 @@ public class AdvButtonCustomize : MonoBehaviour, IAdvCustomize
         instance.image.sprite = sprite;
         instance.image.rectTransform.localPosition = pos;
         // A repeated name destroys the earlier instance and overwrites the entry.
-        if (_buttonInstanceMap.ContainsKey(buttomName))
+        if (_buttonInstanceMap.ContainsKey(buttonName))
         {
-            Destroy(_buttonInstanceMap[buttomName].gameObject);
+            Destroy(_buttonInstanceMap[buttonName].gameObject);
         }
-        _buttonInstanceMap[buttomName] = instance;
+        _buttonInstanceMap[buttonName] = instance;
 
         // Keeps the map in step when a button is destroyed by other means. If the name has been
         // reused, the newer entry stays.
         instance.OnDestroyAsObservable()
             .Subscribe(_ =>
             {
-                if (_buttonInstanceMap.TryGetValue(buttomName, out var current) && current == instance)
+                if (_buttonInstanceMap.TryGetValue(buttonName, out var current) && current == instance)
                 {
-                    _buttonInstanceMap.Remove(buttomName);
+                    _buttonInstanceMap.Remove(buttonName);
                 }
             });
     }

@@ -17,7 +17,7 @@ using Sigh;
 public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 {
     private TextAreaExecuter _currentTextAreaExecuter;
-    private Dictionary<string, TextAreaExecuter> _textAreaInstanceList = new Dictionary<string, TextAreaExecuter>();
+    private Dictionary<string, TextAreaExecuter> _textAreaInstanceMap = new Dictionary<string, TextAreaExecuter>();
     [SerializeField]
     private List<TextAreaExecuter> _prefabList = new List<TextAreaExecuter>();
     private ADVTextWriter _textWriter { get => _currentTextAreaExecuter == null ? null : _currentTextAreaExecuter.advText.textWriter; }
@@ -68,9 +68,9 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         _executer.commandMap["lr"] = _NewLineAndNextCommand;
         _executer.commandMap["cm"] = _ClearMessageCommand;
         _executer.commandMap["Message.Create"] = _CreateTextAreaCommand;
-        _executer.commandMap["Message.CreateAndFocus"] = _CreateAndForcusTextAreaCommand;
-        _executer.commandMap["Message.UnfocusAll"] = _UnforcusAllTextAreaCommand;
-        _executer.commandMap["Message.Focus"] = _ForcusTextAreaCommand;
+        _executer.commandMap["Message.CreateAndFocus"] = _CreateAndFocusTextAreaCommand;
+        _executer.commandMap["Message.UnfocusAll"] = _UnfocusAllTextAreaCommand;
+        _executer.commandMap["Message.Focus"] = _FocusTextAreaCommand;
         _executer.commandMap["Message.Destroy"] = _DestroyTextAreaCommand;
         _executer.commandMap["Message.FadeDestroy"] = _FadeDestroyTextAreaCommand;
         _executer.commandMap["Message.TweenScale"] = _TweenScaleCommand;
@@ -90,11 +90,11 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         // _disposables so it ends if this object is destroyed first.
         disposable = _executer.onEndAsObservable.Subscribe(_ =>
         {
-            foreach (var item in _textAreaInstanceList)
+            foreach (var item in _textAreaInstanceMap)
             {
                 Destroy(item.Value.gameObject);
             }
-            _textAreaInstanceList.Clear();
+            _textAreaInstanceMap.Clear();
             disposable.Dispose();
         });
         _disposables.Add(disposable);
@@ -107,11 +107,11 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
     private async UniTask _DestroyAllCommand(ICustomEventArgs arg)
     {
-        foreach (var item in _textAreaInstanceList)
+        foreach (var item in _textAreaInstanceMap)
         {
             Destroy(item.Value.gameObject);
         }
-        _textAreaInstanceList.Clear();
+        _textAreaInstanceMap.Clear();
     }
 
     private async UniTask _SetPositionCommand(ICustomEventArgs arg)
@@ -126,13 +126,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         string id = args[0];
         var pos = _registry.ArgsToPosition(args, 1);
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
 
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         textArea.transform.localPosition = pos;
     }
@@ -157,13 +157,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             Debug.LogError($"layer<{layerString}> is not number");
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
 
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         textArea.transform.SetSiblingIndex(Mathf.FloorToInt(layer));
     }
@@ -188,13 +188,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             Debug.LogError($"visible<{visibleString}> is not number");
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
 
-        _textAreaInstanceList[id].visible = visible;
+        _textAreaInstanceMap[id].visible = visible;
     }
 
     private async UniTask _SetScaleCommand(ICustomEventArgs arg)
@@ -216,13 +216,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             Debug.LogError($"scale<{scaleString}> is not number");
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
 
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         textArea.transform.localScale = new Vector3(scale, scale, 1);
     }
@@ -266,13 +266,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             }
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
 
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         // AddTo ties the tween to the area, so it ends with the area's GameObject, and the command
         // waits for the tween.
@@ -320,12 +320,12 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             Debug.LogError($"引数5<{durationArg}>は数字ではありません");
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         await textArea.backImage.DOColor(new Color(r, g, b, a), duration).AddTo(textArea).ToAsync();
     }
@@ -341,7 +341,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
 
         string id = args[0];
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"TextArea <{id}>は存在しません");
             return;
@@ -357,7 +357,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             return;
         }
 
-        _textAreaInstanceList[id].advText.textWriter.writeTime = writeTime;
+        _textAreaInstanceMap[id].advText.textWriter.writeTime = writeTime;
     }
 
     private async UniTask _SetColorCommand(ICustomEventArgs arg)
@@ -394,12 +394,12 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             Debug.LogError($"引数4<{aArg}>は数字ではありません");
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"textArea<{id}> is not exist");
             return;
         }
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
 
         textArea.backImage.color = new Color(r, g, b, a);
     }
@@ -416,13 +416,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
         string id = args[0];
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"[FadeDestroyTextArea] TextArea <{id}>は存在しません");
             return;
         }
 
-        var textArea = _textAreaInstanceList[id];
+        var textArea = _textAreaInstanceMap[id];
         // The fade lasts 0.3 seconds unless a second argument is given. A second argument that
         // does not parse gives a fade of 0.
         float fadeTime = 0.3f;
@@ -437,7 +437,7 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
         // The area is removed from the dictionary and unfocused before the fade awaits, so later
         // commands cannot find or write into an area that is fading out.
-        _textAreaInstanceList.Remove(id);
+        _textAreaInstanceMap.Remove(id);
         if (_currentTextAreaExecuter == textArea)
         {
             _currentTextAreaExecuter = null;
@@ -454,13 +454,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         if (args.Count >= 1)
         {
             string id = args[0];
-            if (!_textAreaInstanceList.ContainsKey(id))
+            if (!_textAreaInstanceMap.ContainsKey(id))
             {
                 Debug.LogError($"[DestroyTextArea] TextArea <{id}>は存在しません");
                 return;
             }
 
-            textArea = _textAreaInstanceList[id];
+            textArea = _textAreaInstanceMap[id];
 
         }
         else
@@ -476,10 +476,10 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
         // With no id given, the key is looked up by value. An area whose id a later create took is
         // no longer in the dictionary, so there is no key to remove.
-        string removeKey = _textAreaInstanceList.Where(m => m.Value == textArea).Select(m => m.Key).FirstOrDefault();
+        string removeKey = _textAreaInstanceMap.Where(m => m.Value == textArea).Select(m => m.Key).FirstOrDefault();
         if (removeKey != null)
         {
-            _textAreaInstanceList.Remove(removeKey);
+            _textAreaInstanceMap.Remove(removeKey);
         }
         if (_currentTextAreaExecuter == textArea)
         {
@@ -488,29 +488,29 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         Destroy(textArea.gameObject);
     }
 
-    private async UniTask _ForcusTextAreaCommand(ICustomEventArgs arg)
+    private async UniTask _FocusTextAreaCommand(ICustomEventArgs arg)
     {
         var args = arg.args;
         if (args.Count < 1)
         {
-            Debug.LogError("[ForcusTextArea] ArgumentException");
+            Debug.LogError("[FocusTextArea] ArgumentException");
             return;
         }
 
         string id = args[0];
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
-            Debug.LogError($"[ForcusTextArea] TextArea <{id}>は存在しません");
+            Debug.LogError($"[FocusTextArea] TextArea <{id}>は存在しません");
             return;
         }
 
         // Every area is first dimmed and scaled down, then the chosen one is raised to the top,
         // drawn white and scaled back to 1. Its scale-up tween starts after the scale-down tween,
         // so it finishes at 1.
-        _UnforcusAllTextArea();
+        _UnfocusAllTextArea();
 
-        _currentTextAreaExecuter = _textAreaInstanceList[id];
+        _currentTextAreaExecuter = _textAreaInstanceMap[id];
         _currentTextAreaExecuter.transform.SetAsLastSibling();
 
         _currentTextAreaExecuter.backImage.color = new Color(1, 1, 1);
@@ -519,28 +519,26 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
 
     }
 
-    private async UniTask _UnforcusAllTextAreaCommand(ICustomEventArgs arg)
+    private async UniTask _UnfocusAllTextAreaCommand(ICustomEventArgs arg)
     {
-        _UnforcusAllTextArea();
+        _UnfocusAllTextArea();
     }
 
     /// <summary>
     /// The other areas are dimmed before the new one is created, so the new area keeps its prefab
     /// look and scale. It becomes current only if creation added it under args[0].
     /// </summary>
-    private async UniTask _CreateAndForcusTextAreaCommand(ICustomEventArgs arg)
+    private async UniTask _CreateAndFocusTextAreaCommand(ICustomEventArgs arg)
     {
-        _UnforcusAllTextArea();
+        _UnfocusAllTextArea();
         await _CreateTextAreaCommand(arg);
 
         // If creation failed on bad arguments or a missing prefab, nothing is focused.
-        if (arg.args.Count < 3 || !_textAreaInstanceList.ContainsKey(arg.args[0]))
+        if (arg.args.Count < 3 || !_textAreaInstanceMap.ContainsKey(arg.args[0]))
         {
             return;
         }
-        var id = arg.args[0];
-        var createds = _textAreaInstanceList[id];
-        _currentTextAreaExecuter = createds;
+        _currentTextAreaExecuter = _textAreaInstanceMap[arg.args[0]];
     }
 
     private async UniTask _CreateTextAreaCommand(ICustomEventArgs arg)
@@ -567,11 +565,11 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         // New areas start at _defaultWriteTime (0.03 seconds) whatever the prefab has set.
         instance.advText.textWriter.writeTime = _defaultWriteTime;
         // Reusing an id destroys the old instance and replaces the dictionary entry.
-        if (_textAreaInstanceList.ContainsKey(id))
+        if (_textAreaInstanceMap.ContainsKey(id))
         {
-            Destroy(_textAreaInstanceList[id].gameObject);
+            Destroy(_textAreaInstanceMap[id].gameObject);
         }
-        _textAreaInstanceList[id] = instance;
+        _textAreaInstanceMap[id] = instance;
     }
 
     private async UniTask _MessageCommand(ICustomEventArgs arg)
@@ -694,13 +692,13 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
             return;
         }
 
-        if (!_textAreaInstanceList.ContainsKey(id))
+        if (!_textAreaInstanceMap.ContainsKey(id))
         {
             Debug.LogError($"TextArea <{id}>は存在しません");
             return;
         }
 
-        var beforeTextArea = _textAreaInstanceList[id];
+        var beforeTextArea = _textAreaInstanceMap[id];
 
         // The replacement copies position, scale, colour, text and write time, but takes the
         // sibling index of a new child, so it is drawn above the others.
@@ -720,12 +718,12 @@ public class AdvMessageCustomize : MonoBehaviour, IAdvCustomize
         Destroy(beforeTextArea.gameObject);
         // The dictionary slot and the current pointer are moved to the new instance before the old
         // one is gone. Destroy runs at the end of the frame.
-        _textAreaInstanceList[id] = newInstance;
+        _textAreaInstanceMap[id] = newInstance;
     }
 
-    private void _UnforcusAllTextArea()
+    private void _UnfocusAllTextArea()
     {
-        foreach (var item in _textAreaInstanceList)
+        foreach (var item in _textAreaInstanceMap)
         {
             var textArea = item.Value;
             // Unfocused areas are dimmed to mid grey and scaled to _unfocusScale (0.8 by default)

@@ -259,12 +259,12 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         ScenarioHierarchy.nextScenario = scenarioString;
 
         // OnEndの後にExecuteしたいからSubscribeして実行する
-        IDisposable disposale = null;
+        IDisposable disposable = null;
         // The new scenario must start only after the current one has finished ending, so it is
         // started from the end notification; the handler disposes itself so it fires once.
-        disposale = _executer.onEndAsObservable.Subscribe(async _ =>
+        disposable = _executer.onEndAsObservable.Subscribe(async _ =>
          {
-             disposale.Dispose();
+             disposable.Dispose();
              await _executer.ExecuteScenario(scenario);
          });
 
@@ -359,12 +359,12 @@ public class AdvSystemCustomize : MonoBehaviour, IAdvCustomize
         }
 
         // OnEndの後に遷移したいからSubscribeして実行する
-        IDisposable disposale = null;
+        IDisposable disposable = null;
         // The scene change is deferred until the executer has ended, and the subscription is
         // removed on first use.
-        disposale = _executer.onEndAsObservable.Subscribe(_ =>
+        disposable = _executer.onEndAsObservable.Subscribe(_ =>
          {
-             disposale.Dispose();
+             disposable.Dispose();
              SceneTransitioner.Transition(nextScene).Forget();
          });
 

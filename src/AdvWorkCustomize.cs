@@ -95,7 +95,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         }
 
         // 勤務難易度
-        _executer.commandMap["Work.SetDifficuly"] = _SetDifficulyCommand;
+        _executer.commandMap["Work.SetDifficuly"] = _SetDifficultyCommand;
         // 「Save.Scenario」シーン保存
         _executer.commandMap["Save.Scenario"] = _SaveScenarioOpenCommand;
         // 「Save.SideScenario」サイドシーン追加
@@ -126,7 +126,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         // Skipping is turned off first so the staff roll and fades are not hurried past.
         _executer.Skip(false);
 
-        AudioPlayer audio =  AudioManager.PlaySound(_staffRollAudio)
+        AudioPlayer audio = AudioManager.PlaySound(_staffRollAudio)
             .AddTo(this)
             .Play();
 
@@ -296,13 +296,13 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         }
 
         ScenarioHierarchy.nextScenario = toScenarioName;
-        System.IDisposable disposale = null;
+        System.IDisposable disposable = null;
         // The next scenario starts only once the current one has ended, and the subscription
         // removes itself so it fires once.
-        disposale = _executer.onEndAsObservable
+        disposable = _executer.onEndAsObservable
             .Subscribe(async _ =>
             {
-                disposale.Dispose();
+                disposable.Dispose();
                 await _executer.ExecuteScenario(scenario);
             });
 
@@ -490,7 +490,7 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
     /// <summary>
     /// ゲームの難易度を設定
     /// </summary>
-    async UniTask _SetDifficulyCommand(ICustomEventArgs arg)
+    async UniTask _SetDifficultyCommand(ICustomEventArgs arg)
     {
         IReadOnlyList<string> args = arg.args;
         // Arguments are day index, max calls, overtime, and the minimum and maximum view wait;
@@ -503,10 +503,10 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
         float viewWaitRangeMin = 0f;
         float viewWaitRangeMax = 3f; 
 
-        string maxCallCountStr = arg.args[0];
-        if (!int.TryParse(maxCallCountStr, out dayIndex))
+        string dayIndexStr = arg.args[0];
+        if (!int.TryParse(dayIndexStr, out dayIndex))
         {
-            Debug.LogError("maxCallCount<" + maxCallCountStr + "> is not int");
+            Debug.LogError("dayIndex<" + dayIndexStr + "> is not int");
             // A failed parse returns before anything is written, so the previous difficulty stays
             // as a whole.
             return;
@@ -514,10 +514,10 @@ public class AdvWorkCustomize : MonoBehaviour , IAdvCustomize
 
         if (args.Count >= 2)
         {
-            string maxCallCountStr2 = arg.args[1];
-            if (!int.TryParse(maxCallCountStr2, out maxCallCount))
+            string maxCallCountStr = arg.args[1];
+            if (!int.TryParse(maxCallCountStr, out maxCallCount))
             {
-                Debug.LogError("maxCallCount<" + maxCallCountStr2 + "> is not float");
+                Debug.LogError("maxCallCount<" + maxCallCountStr + "> is not float");
                 return;
             }
         }

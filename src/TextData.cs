@@ -66,15 +66,15 @@ public class TextData
 	{
 		// Splitting on both '\n' and '\r' turns "\r\n" into an extra empty line, which the
 		// blank-line filter later drops.
-		List<string> _textLines = textSource.Split('\n', '\r').ToList();
-		List<_ParseElement> parseElementList = _ConvertToParseElement(_textLines).ToList();
+		List<string> textLines = textSource.Split('\n', '\r').ToList();
+		List<_ParseElement> parseElementList = _ConvertToParseElement(textLines).ToList();
 		_textLineList = parseElementList.Select(x => new TextLineData(x.name, x.args)).ToList();
 	}
 
 	List<_ParseElement> _ConvertToParseElement(List<string> textLines)
 	{
 		List<_ParseElement> textLineList = new List<_ParseElement>();
-		IEnumerable<string> _enableLines = textLines.
+		IEnumerable<string> enableLines = textLines.
 											Where
 											(
 												(line) =>
@@ -90,7 +90,7 @@ public class TextData
 													return true;
 												}
 											);
-		List<string> _enableTextLines =_enableLines
+		List<string> enableTextLines =enableLines
 											.Select((line) =>
 											{
 												line = Regex.Replace(line, "^[ 　\t]*", "");
@@ -105,7 +105,7 @@ public class TextData
 
 		// Elements keep script order, and no line break is recorded between source lines, so
 		// adjacent lines just follow one another.
-		_enableTextLines.ForEach((line) =>
+		enableTextLines.ForEach((line) =>
 		{
 			textLineList = textLineList.Concat(_ConvertToParseElement(line)).ToList();
 		});
@@ -115,30 +115,30 @@ public class TextData
 	List<_ParseElement> _ConvertToParseElement(string textLine)
 	{
 		List<_ParseElement> textLineList = new List<_ParseElement>();
-		string _line = Regex.Replace(textLine, "^[ 　\t]*", "");
-		_line = Regex.Replace(_line, "[ 　\t]*$", "");
+		string line = Regex.Replace(textLine, "^[ 　\t]*", "");
+		line = Regex.Replace(line, "[ 　\t]*$", "");
 
-		if (string.IsNullOrEmpty(_line))
+		if (string.IsNullOrEmpty(line))
 		{
 			return textLineList;
 		}
 		// Walks the line, alternating between plain text runs and [tag] spans. For "ab[x]cd" it
 		// yields Default("ab"), x, Default("cd").
-		for (int i = 0; i < _line.Length; i++)
+		for (int i = 0; i < line.Length; i++)
 		{
-			if (_line[i] == '[')
+			if (line[i] == '[')
 			{
 				//タグ開始
-				int tagEnd = _line.Substring(i).IndexOf(']');
+				int tagEnd = line.Substring(i).IndexOf(']');
 				// An unclosed '[' makes the rest of the line literal text and ends the scan.
 				if (tagEnd == -1)
 				{
 					//終了タグなし
-					textLineList.Add(new _ParseElement("Default", _line.Substring(i)));
+					textLineList.Add(new _ParseElement("Default", line.Substring(i)));
 					break;
 				}
 				//ここからタグ解析
-				string tagElement = _line.Substring(i, tagEnd + 1);
+				string tagElement = line.Substring(i, tagEnd + 1);
 				textLineList.Add(_ParseTag(tagElement));
 				// Moves i onto the ']' so the loop increment resumes just after the tag.
 				i += tagEnd;
@@ -146,14 +146,14 @@ public class TextData
 			else
 			{
 				//タグ開始地点探索
-				int nextTagStart = _line.Substring(i).IndexOf('[');
+				int nextTagStart = line.Substring(i).IndexOf('[');
 
 				if (nextTagStart == -1)
 				{
 					//タグなし
-					nextTagStart = _line.Length - i;
+					nextTagStart = line.Length - i;
 				}
-				textLineList.Add(new _ParseElement("Default", _line.Substring(i, nextTagStart)));
+				textLineList.Add(new _ParseElement("Default", line.Substring(i, nextTagStart)));
 				// The minus one offsets the loop increment, leaving i on the next '[' or past the
 				// end.
 				i += nextTagStart - 1;
