@@ -23,7 +23,7 @@ public class CharactorTagExcuter : MonoBehaviour
     UnityEngine.UI.Image _charaPrefab;
     [SerializeField]
     CreateCharacterTag _createCharacterTag;
-    List<SpriteViewer> _charaViewrList = new List<SpriteViewer>();
+    List<SpriteViewer> _charaViewerList = new List<SpriteViewer>();
     public CharactorTagExcuter()
     {
         // The tag object is built in the constructor, not in Awake, so it exists before Awake
@@ -118,14 +118,14 @@ public class CharactorTagExcuter : MonoBehaviour
             charaImage.rectTransform.localPosition = pos;
 
 
-            //SpriteViewrの作成
-            var viewr = new SpriteViewer(_executer._charactorSpriteSetting, _executer._charaViewrList, charaImage, name);
+            //SpriteViewerの作成
+            var viewer = new SpriteViewer(_executer._charactorSpriteSetting, _executer._charaViewerList, charaImage, name);
             // Destroying the Image from anywhere disposes the viewer, so the list and map clean-up
             // runs whichever way the portrait goes away.
-            charaImage.OnDestroyAsObservable().Subscribe(_ => viewr.Dispose());
-            viewr.onDisposeAsObservable.Subscribe(_ =>
+            charaImage.OnDestroyAsObservable().Subscribe(_ => viewer.Dispose());
+            viewer.onDisposeAsObservable.Subscribe(_ =>
             {
-                _executer._charaViewrList.Remove(viewr);
+                _executer._charaViewerList.Remove(viewer);
             })
                 .AddTo(_disposable);
             //定義済みのInstanceMapに格納する
@@ -133,10 +133,10 @@ public class CharactorTagExcuter : MonoBehaviour
             {
                 // An existing entry with the same name is overwritten. The older viewer stays in
                 // the portrait list until it is disposed, and then leaves the name to the newer one.
-                _executer._tyranoExecuter.definedInstanceMap[name] = viewr;
-                viewr.onDisposeAsObservable.Subscribe(_ =>
+                _executer._tyranoExecuter.definedInstanceMap[name] = viewer;
+                viewer.onDisposeAsObservable.Subscribe(_ =>
                 {
-                    if (_executer._tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && current == viewr)
+                    if (_executer._tyranoExecuter.definedInstanceMap.TryGetValue(name, out var current) && current == viewer)
                     {
                         _executer._tyranoExecuter.definedInstanceMap.Remove(name);
                     }
@@ -152,7 +152,7 @@ public class CharactorTagExcuter : MonoBehaviour
 
             // The viewer is added before the optional sprite step, so a bad sprite name still
             // leaves a placed portrait with the prefab's image.
-            _executer._charaViewrList.Add(viewr);
+            _executer._charaViewerList.Add(viewer);
 
             //must上記が終わらないと後続を実行してはいけない
             //option 引数の取得
@@ -196,15 +196,15 @@ public class CharactorTagExcuter : MonoBehaviour
         public IObservable<Unit> onDisposeAsObservable => _onDisposeSubject;
         Subject<Unit> _onDisposeSubject = new Subject<Unit>();
         string _name;
-        List<SpriteViewer> _charaViewrList;
+        List<SpriteViewer> _charaViewerList;
         UnityEngine.UI.Image _image;
         SpriteSettingObject _spriteSetting;
 
         Tween _alphaTween;
 
-        public SpriteViewer(SpriteSettingObject spriteSetting, List<SpriteViewer> charaViewrList, UnityEngine.UI.Image image, string name)
+        public SpriteViewer(SpriteSettingObject spriteSetting, List<SpriteViewer> charaViewerList, UnityEngine.UI.Image image, string name)
         {
-            _charaViewrList = charaViewrList;
+            _charaViewerList = charaViewerList;
             _spriteSetting = spriteSetting;
             _image = image;
             _name = name;
@@ -362,7 +362,7 @@ public class CharactorTagExcuter : MonoBehaviour
         {
             // Dims every listed portrait, this one included, then brightens this one. Keep that
             // order or this portrait ends up dimmed too.
-            _charaViewrList.ForEach(viewr => viewr.Hide());
+            _charaViewerList.ForEach(viewer => viewer.Hide());
             _image.color = new Color(1, 1, 1, 1);
         }
 

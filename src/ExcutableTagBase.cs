@@ -3,14 +3,14 @@ using System;
 /// 実行するオブジェクトを持つタグ
 /// </summary>
 [Serializable]
-public abstract class ExcutableTagBase<_exeT> : TyranoTag
+public abstract class ExcutableTagBase<TExecuter> : TyranoTag
 {
     /// <summary>
     /// The object the tag acts on, fixed when the tag is constructed.
     /// </summary>
-    protected _exeT _executer;
+    protected TExecuter _executer;
 
-    public ExcutableTagBase(_exeT executer, string defaultTag)
+    public ExcutableTagBase(TExecuter executer, string defaultTag)
         : base(defaultTag)
     {
         _executer = executer;

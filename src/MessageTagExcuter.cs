@@ -270,7 +270,7 @@ public class MessageTagExcuter : MonoBehaviour
             // ToList copies the entries first, because dispose hooks remove entries from this map
             // while it is being walked.
             _executer._tyranoExecuter.definedInstanceMap
-                .Where(elment => elment.Value is TextArea)
+                .Where(element => element.Value is TextArea)
                 .ToList()
                 .ForEach(element => element.Value.Dispose());
 

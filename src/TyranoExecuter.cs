@@ -13,7 +13,7 @@ public class TyranoExecuter : MonoBehaviour
     [SerializeField]
     TextAreaSettingObject _textAreaSetting;
     [SerializeField]
-    DefainPositionTag _definePositionTag;
+    DefinePositionTag _definePositionTag;
     [SerializeField]
     DefaineBookMarkTag _defaineBookMarkTag;
     [SerializeField]
@@ -58,7 +58,7 @@ public class TyranoExecuter : MonoBehaviour
         get { return _definedInstanceMap; }
     }
     Dictionary<string, float> _definedFloatMap = new Dictionary<string, float>();
-    public Dictionary<string, float> definedFloateMap {
+    public Dictionary<string, float> definedFloatMap {
         get { return _definedFloatMap; }
     }
     Dictionary<string, string> _definedStringMap = new Dictionary<string, string>();
@@ -86,7 +86,7 @@ public class TyranoExecuter : MonoBehaviour
 
     public TyranoExecuter()
     {
-        _definePositionTag = new DefainPositionTag(this);
+        _definePositionTag = new DefinePositionTag(this);
         _defaineBookMarkTag = new DefaineBookMarkTag(this);
         _executeFunctionTag = new ExecuteFunctionTag(this);
         _waitTag = new WaitTag(this);
@@ -177,8 +177,8 @@ public class TyranoExecuter : MonoBehaviour
                     sendTagList.Add(new TagElement(_defaultTag, new List<string>() { targetScenario.Substring(i) })); //括弧が閉じてない場合はデフォルトタグ追加
                     break;
                 }
-                string trimpedTagElement = targetScenario.Substring(i, enclosureEndIndex + 1);
-                sendTagList.Add(_ParseTag(trimpedTagElement));
+                string trimmedTagElement = targetScenario.Substring(i, enclosureEndIndex + 1);
+                sendTagList.Add(_ParseTag(trimmedTagElement));
                 // With the loop's own i++ this moves past the ']'. Example: "[a]b": i=0, ']' at
                 // offset 2, i becomes 2, then 3, which is 'b'.
                 i += enclosureEndIndex;
@@ -389,9 +389,9 @@ public class TyranoExecuter : MonoBehaviour
     }
 
     [Serializable]
-    class DefainPositionTag : ExcutableTagBase<TyranoExecuter>
+    class DefinePositionTag : ExcutableTagBase<TyranoExecuter>
     {
-        public DefainPositionTag(TyranoExecuter executer) : base(executer, "DefinePosition") { }
+        public DefinePositionTag(TyranoExecuter executer) : base(executer, "DefinePosition") { }
 
         /// <summary>
         /// Stores a position under the tag's name. A wrong argument count stores (0, 0) under that
@@ -481,10 +481,10 @@ public class TyranoExecuter : MonoBehaviour
             }).Forget();
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
 
@@ -572,10 +572,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
     [Serializable]
@@ -612,16 +612,16 @@ public class TyranoExecuter : MonoBehaviour
             }
 
             string leftValue = _executer._definedStringMap[leftValueName];
-            string righttValue = _executer._definedStringMap[rightValueName];
+            string rightValue = _executer._definedStringMap[rightValueName];
 
             bool conditionResult = false;
             switch (@operator)
             {
                 case "=":
-                    conditionResult = leftValue == righttValue;
+                    conditionResult = leftValue == rightValue;
                     break;
                 case "==":
-                    conditionResult = leftValue == righttValue;
+                    conditionResult = leftValue == rightValue;
                     break;
                 default:
                     Debug.LogError("[" + tag + "] 引数2<" + @operator + ">は比較演算子ではありません");
@@ -645,10 +645,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
     [Serializable]
@@ -733,12 +733,12 @@ public class TyranoExecuter : MonoBehaviour
             {
                 // Bookmarks are searched only in the current scenario, and the first one with a
                 // matching name wins.
-                TagElement defaineBookMark =
+                TagElement bookMark =
                     (from element in _executer._scenarioList
                      where element.tag == (_executer._defaineBookMarkTag.tag)
                      where element.name == executeJumpPoint
                      select element).FirstOrDefault();
-                if (defaineBookMark == null)
+                if (bookMark == null)
                 {
                     Debug.LogError("[" + tag + "] ジャンプブックマーク<" + executeJumpPoint + ">は存在しません");
                     _onPassSubject.OnNext(Unit.Default);
@@ -748,7 +748,7 @@ public class TyranoExecuter : MonoBehaviour
                 // The bookmark element itself is included and runs first, passing at once.
                 // Elements inserted by NumberIf or StringIf are not in _scenarioList, so they are
                 // never reached by a jump.
-                for(int i = _executer._scenarioList.IndexOf(defaineBookMark); i < _executer._scenarioList.Count; i++)
+                for(int i = _executer._scenarioList.IndexOf(bookMark); i < _executer._scenarioList.Count; i++)
                 {
                     newExecuteQueue.Add(_executer._scenarioList[i]);
                 }
@@ -758,10 +758,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
     [Serializable]
@@ -842,19 +842,19 @@ public class TyranoExecuter : MonoBehaviour
             }
             if (!string.IsNullOrEmpty(executeJumpPoint))
             {
-                TagElement defaineBookMark =
+                TagElement bookMark =
                     (from element in _executer._scenarioList
                      where element.tag == (_executer._defaineBookMarkTag.tag)
                      where element.name == executeJumpPoint
                      select element).FirstOrDefault();
-                if (defaineBookMark == null)
+                if (bookMark == null)
                 {
                     Debug.LogError("[" + tag + "] ジャンプブックマーク<" + executeJumpPoint + ">は存在しません");
                     _onPassSubject.OnNext(Unit.Default);
                     return;
                 }
                 List<TagElement> newExecuteQueue = new List<TagElement>();
-                for (int i = _executer._scenarioList.IndexOf(defaineBookMark); i < _executer._scenarioList.Count; i++)
+                for (int i = _executer._scenarioList.IndexOf(bookMark); i < _executer._scenarioList.Count; i++)
                 {
                     newExecuteQueue.Add(_executer._scenarioList[i]);
                 }
@@ -863,10 +863,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
 
@@ -885,19 +885,19 @@ public class TyranoExecuter : MonoBehaviour
                 Debug.LogError("[" + tag + "] 引数が少なすぎます");
             }
             string jumpPoint = argments[0];
-            TagElement defaineBookMark =
+            TagElement bookMark =
                 (from element in _executer._scenarioList
                  where element.tag == (_executer._defaineBookMarkTag.tag)
                  where element.name == jumpPoint
                  select element).FirstOrDefault();
-            if (defaineBookMark == null)
+            if (bookMark == null)
             {
                 Debug.LogError("[" + tag + "] ジャンプブックマーク<" + jumpPoint + ">は存在しません");
                 _onPassSubject.OnNext(Unit.Default);
                 return;
             }
             List<TagElement> newExecuteQueue = new List<TagElement>();
-            for(int i = _executer._scenarioList.IndexOf(defaineBookMark); i < _executer._scenarioList.Count; i++)
+            for(int i = _executer._scenarioList.IndexOf(bookMark); i < _executer._scenarioList.Count; i++)
             {
                 newExecuteQueue.Add(_executer._scenarioList[i]);
             }
@@ -906,10 +906,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
 
@@ -973,10 +973,10 @@ public class TyranoExecuter : MonoBehaviour
             _onPassSubject.OnNext(Unit.Default);
         }
 
-        async UniTask _Wait(int time, Action _onEnd)
+        async UniTask _Wait(int time, Action onEnd)
         {
             await UniTask.Delay(time);
-            _onEnd();
+            onEnd();
         }
     }
 
@@ -1157,7 +1157,7 @@ public class TyranoExecuter : MonoBehaviour
         AddTag(_transitionGameTag);
         AddTag(_transitionTitleTag);
         // Seeds a float variable so scripts can compare against it with NumberIf or IfNumberJump.
-        _definedFloatMap["lastMiss"] = (float)ScenarioHierarchy.lastMiss;
+        _definedFloatMap["lastMiss"] = ScenarioHierarchy.lastMiss;
     }
 
     void Start()
