@@ -48,7 +48,7 @@ public class ActionSelectArrow : MonoBehaviour
         UISelectManager.mouseModeAsObservable.Subscribe((m) => enabled = !m).AddTo(this);
 
         //最初からUIが現れてないダミーGhostTextareaを作るためのハック
-        foreach (var textArea in _connectGameControl.activegGostTextArea)
+        foreach (var textArea in _connectGameControl.activeGhostTextArea)
         {
             // Unfocuses every area up front, so none is shown highlighted before a choice is made.
             textArea.Focus(false);
@@ -71,7 +71,7 @@ public class ActionSelectArrow : MonoBehaviour
         _arrowImage.enabled = false;
 
         // 選択UIを暗くする
-        foreach (var textArea in _connectGameControl.activegGostTextArea)
+        foreach (var textArea in _connectGameControl.activeGhostTextArea)
         {
             textArea.Focus(false);
         }
@@ -81,12 +81,12 @@ public class ActionSelectArrow : MonoBehaviour
     void Update()
     {
 
-        _ArrowVectorControll();
+        _ArrowVectorControl();
         _TextAreaFocus();
     }
 
     //矢印の方向を求める
-    private void _ArrowVectorControll()
+    private void _ArrowVectorControl()
     {
         if (_player == null) return;
         var inputStickX = _player.GetAxis("SelectCallingStickX");
@@ -105,7 +105,7 @@ public class ActionSelectArrow : MonoBehaviour
     private void _TextAreaFocus()
     {
         // An answered area unfocuses itself, so it is forgotten here and focused again when it reopens.
-        if (_focusGhostTextArea && _focusGhostTextArea.dissapiering) _focusGhostTextArea = null;
+        if (_focusGhostTextArea && _focusGhostTextArea.disappearing) _focusGhostTextArea = null;
         var selectingTextArea = _GetSelectingTextArea();
 
         if (!selectingTextArea) return;
@@ -113,7 +113,7 @@ public class ActionSelectArrow : MonoBehaviour
         if (selectingTextArea == _focusGhostTextArea) return;
         _focusGhostTextArea = selectingTextArea;
 
-        foreach(var items in _connectGameControl.activegGostTextArea)
+        foreach(var items in _connectGameControl.activeGhostTextArea)
         {
             items.Focus(items == selectingTextArea);
         }
@@ -128,8 +128,8 @@ public class ActionSelectArrow : MonoBehaviour
         var minAngle = float.PositiveInfinity;
         GhostTextArea closestTextArea = null;
 
-        foreach (var textArea in _connectGameControl.activegGostTextArea
-                                    .Where(m=>!m.dissapiering))
+        foreach (var textArea in _connectGameControl.activeGhostTextArea
+                                    .Where(m=>!m.disappearing))
         {
             var diff = (textArea.rectTransform.position - _rectTransform.position).normalized;
             // The absolute angle means areas on either side of the arrow compete equally; ties

@@ -116,9 +116,9 @@ public class ConnectGameControl : MonoBehaviour
 
     protected WorkDifficulty _workDifficulty = new WorkDifficulty();
     protected List<GhostTextArea> _ghostTextAreaList = new List<GhostTextArea>();
-    protected List<GhostTextArea> _activegGostTextArea = new List<GhostTextArea>();
+    protected List<GhostTextArea> _activeGhostTextArea = new List<GhostTextArea>();
     // 現在表示中のテキストエリア
-    public IReadOnlyList<GhostTextArea> activegGostTextArea => _activegGostTextArea;
+    public IReadOnlyList<GhostTextArea> activeGhostTextArea => _activeGhostTextArea;
     protected List<GhostQuestionObject> _ghostQuestionObject = new List<GhostQuestionObject>();
     protected Subject<Unit> _onEndAllQuestionSubject = new Subject<Unit>();
     public IObservable<Unit> onEndAllQuestionAsObservable => _onEndAllQuestionSubject;
@@ -234,7 +234,7 @@ public class ConnectGameControl : MonoBehaviour
 
         // No new bubble appears while the cap is reached, and the timer stays paused until one
         // closes.
-        if (_activegGostTextArea.Count >= _workDifficulty.maxCallCount)
+        if (_activeGhostTextArea.Count >= _workDifficulty.maxCallCount)
         {
             return;
         }
@@ -277,13 +277,13 @@ public class ConnectGameControl : MonoBehaviour
         if (_nextQuestionIndex == _ghostQuestionObject.Count)
         {
             // 一旦全て閉じたかチェックするため、表示中のもの全てで判定
-            foreach (var area in _activegGostTextArea)
+            foreach (var area in _activeGhostTextArea)
             {
                 // Every bubble still open gets the same end check, and First() makes each fire
                 // once; the check passes only when no slot is in the active list, so the end runs
                 // after the last bubble closes, not the last one shown.
                 area.onCloseAsObservable
-                    .Where(_ => _ghostTextAreaList.Any(m => _activegGostTextArea.Contains(m)) == false)
+                    .Where(_ => _ghostTextAreaList.Any(m => _activeGhostTextArea.Contains(m)) == false)
                     .First()
                     .Subscribe(async _ =>
                     {
@@ -298,8 +298,8 @@ public class ConnectGameControl : MonoBehaviour
     // テキストエリアを生成
     protected virtual GhostTextArea _CreateGhostTextArea()
     {
-        var inactiveList = _ghostTextAreaList.Where(m => _activegGostTextArea.Contains(m) == false);
-        var activeList = _ghostTextAreaList.Where(m => _activegGostTextArea.Contains(m));
+        var inactiveList = _ghostTextAreaList.Where(m => _activeGhostTextArea.Contains(m) == false);
+        var activeList = _ghostTextAreaList.Where(m => _activeGhostTextArea.Contains(m));
         GhostTextArea currentGhostTextArea = null;
         if (!activeList.Any())
         {
@@ -332,7 +332,7 @@ public class ConnectGameControl : MonoBehaviour
         }
 
         // 選択中
-        _activegGostTextArea.Add(currentGhostTextArea);
+        _activeGhostTextArea.Add(currentGhostTextArea);
 
         var currentGhostTextAreaDisposable = new CompositeDisposable();
         currentGhostTextArea.onAnswerAsObservable.Subscribe((index) =>
@@ -374,9 +374,9 @@ public class ConnectGameControl : MonoBehaviour
                         });
                     });
             }).AddTo(currentGhostTextAreaDisposable);
-        currentGhostTextArea.onJudgeAsObservable.Subscribe((corrent) =>
+        currentGhostTextArea.onJudgeAsObservable.Subscribe((correct) =>
         {
-            if (!corrent)
+            if (!correct)
             {
                 // Wrong answers and timeouts both count one miss each, kept in a shared static for
                 // later scenes.
@@ -394,7 +394,7 @@ public class ConnectGameControl : MonoBehaviour
         currentGhostTextArea.onCloseAsObservable.Subscribe(_ =>
         {
             currentGhostTextAreaDisposable.Dispose();
-            _activegGostTextArea.Remove(currentGhostTextArea);
+            _activeGhostTextArea.Remove(currentGhostTextArea);
         }).AddTo(currentGhostTextAreaDisposable);
         return currentGhostTextArea;
     }

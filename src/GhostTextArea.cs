@@ -18,7 +18,7 @@ using System.Threading;
 public class GhostTextArea : TextArea
 {
     public List<Button> buttonList { get { return _buttonList; } }
-    public bool dissapiering { get { return _dissapiering; } }
+    public bool disappearing { get { return _disappearing; } }
     public IObservable<bool> onJudgeAsObservable{ get{ return _onJudgeSubject; } }
     public IObservable<int> onAnswerAsObservable{ get{ return _onAnswerSubject; } }
     public IObservable<Unit> onTimeOverAsObservable{ get{ return _onTimeOverSubject; } }
@@ -56,16 +56,16 @@ public class GhostTextArea : TextArea
     private CancellationTokenSource _cancellation = null;
     private TextAreaWriter _currentWriter = null;
 
-    private IDisposable _cowntDownDisposable = null;
+    private IDisposable _countDownDisposable = null;
 
     [SerializeField,TextArea(2,99)]
     private List<string> _testGhostWriteText = new List<string>();
 
     private Color _fadeColor = new Color(1,1,1);
 
-    private float _dissolveAmpunt = 0.0f;
+    private float _dissolveAmount = 0.0f;
 
-    private bool _dissapiering = false;
+    private bool _disappearing = false;
 
     protected override void _BaseAwake()
     {
@@ -105,7 +105,7 @@ public class GhostTextArea : TextArea
         if(_incorrentSE == null) Debug.LogError("_incorrentSE is not found");
         if(_talkingSE == null) Debug.LogError("_talkingSE is not found");
         
-        _dissapiering = false;
+        _disappearing = false;
 
         //カウント数によって、非同期で時間制限を表示するかの切り替え
         _countDown.onCountChangeAsObservable
@@ -138,7 +138,7 @@ public class GhostTextArea : TextArea
     {
         // Once an answer or time over has started the close, focus changes are ignored so the idle
         // color does not return mid-fade.
-        if(_dissapiering)
+        if(_disappearing)
         {
             return;
         }
@@ -191,7 +191,7 @@ public class GhostTextArea : TextArea
         ExecuteGhostQuestion(question,overTime);
     }
 
-    public void Disappear(float dissaperTime = 0.5f)
+    public void Disappear(float disappearTime = 0.5f)
     {
         // Only buttons that have an Image fade with the background; the GameObject is destroyed
         // when the fade ends.
@@ -220,7 +220,7 @@ public class GhostTextArea : TextArea
                 });
             },
             0.0f,
-            dissaperTime
+            disappearTime
         )
         .SetEase(Ease.InOutSine)
         .OnComplete(() => Destroy(this.gameObject));
@@ -273,16 +273,16 @@ public class GhostTextArea : TextArea
 
                 _buttonDisposable.Clear();
 
-                if(_cowntDownDisposable != null)
+                if(_countDownDisposable != null)
                 {
-                    _cowntDownDisposable.Dispose();
-                    _cowntDownDisposable = null;
+                    _countDownDisposable.Dispose();
+                    _countDownDisposable = null;
                 }
                 
                 Focus(false);
 
                 // Set before the close starts so that Focus calls during the fade do nothing.
-                _dissapiering = true;
+                _disappearing = true;
 
                 if(isJudge)
                 CloseAsync().Forget();
@@ -304,7 +304,7 @@ public class GhostTextArea : TextArea
 
     public async UniTask OpenAsync()
     {
-        _dissapiering = false;
+        _disappearing = false;
 
         // Every show or close path cancels the running tween, removes any dissolve material and
         // stops the writer, so the latest call always wins.
@@ -445,20 +445,20 @@ public class GhostTextArea : TextArea
         // much per page. With overTime 10, 3 pages and 0.2 s, the countdown is 10.6.
         _countDown.CountStart(overTime + textList.Count * _newPageWait);
 
-        _cowntDownDisposable =
+        _countDownDisposable =
         _countDown.onEndCountDownAsObservable
         .First()
         .Subscribe(_ => {
             // As with an answer, Focus calls during the close do nothing.
-            _dissapiering = true;
+            _disappearing = true;
             CloseAsyncWithDissolve().Forget();
             _onTimeOverSubject.OnNext(Unit.Default);
             _buttonDisposable.Clear();
 
-            if(_cowntDownDisposable != null)
+            if(_countDownDisposable != null)
             {
-                _cowntDownDisposable.Dispose();
-                _cowntDownDisposable = null;
+                _countDownDisposable.Dispose();
+                _countDownDisposable = null;
             }
             
         });
@@ -569,12 +569,12 @@ public class GhostTextArea : TextArea
         _backgroundImage.material = new Material(_dissolveMaterial.shader);
 
         _fadeColor = new Color(1,1,1,1);
-        _dissolveAmpunt = 0.0f;
+        _dissolveAmount = 0.0f;
         _backgroundImage.material.SetColor("_BaseColor",_fadeColor);
-        _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmpunt);
+        _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmount);
 
         // The color reaches _missDisappearColor halfway through the dissolve.
-        var task1 = DOTween.To(() => _fadeColor,
+        DOTween.To(() => _fadeColor,
         m => {
             _fadeColor = m;
             _backgroundImage.material.SetColor("_BaseColor",_fadeColor);
@@ -584,12 +584,12 @@ public class GhostTextArea : TextArea
         .SetEase(Ease.OutSine)
         .AddTo(_backgroundImage);
 
-        await DOTween.To(() => _dissolveAmpunt,
+        await DOTween.To(() => _dissolveAmount,
         m => {
 
-            _dissolveAmpunt = m;
+            _dissolveAmount = m;
 
-            _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmpunt);
+            _backgroundImage.material.SetFloat("_DissolveAmount",_dissolveAmount);
         }, 
         1.0f,
         duration)

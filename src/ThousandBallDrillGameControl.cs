@@ -161,9 +161,9 @@ public class ThousandBallDrillGameControl : ConnectGameControl
             CompositeDisposable tempDisposable = new CompositeDisposable();
 
             ghostTextArea.onJudgeAsObservable
-                .Subscribe(corrent =>
+                .Subscribe(correct =>
                 {
-                    if (corrent == true)
+                    if (correct)
                     {
                         _correctCount++;
                     }
@@ -206,7 +206,7 @@ public class ThousandBallDrillGameControl : ConnectGameControl
         _isGameEnd = true;
 
         // Open areas dissolve over 2 seconds without awaiting, while the end banner plays.
-        _activegGostTextArea.ForEach(m => m.CloseAsyncWithDissolve(2f).Forget());
+        _activeGhostTextArea.ForEach(m => m.CloseAsyncWithDissolve(2f).Forget());
 
         _isActive = false;
         await _connectWorkEvent.ShowWorkEnd(_workEndDelay);

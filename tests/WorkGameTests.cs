@@ -18,8 +18,8 @@ public class WorkGameTests {
     internal static ConnectGameControl Control => Object.FindObjectOfType<ConnectGameControl>();
 
     /// <summary>The open bubbles whose text has started, with the answer their call needs.</summary>
-    internal static (GhostTextArea bubble, CallSelectType answer)[] OpenCalls() => Control.activegGostTextArea
-        .Where(b => !b.dissapiering && b.GetComponentInChildren<UnityEngine.UI.Text>().text.Length > 3)
+    internal static (GhostTextArea bubble, CallSelectType answer)[] OpenCalls() => Control.activeGhostTextArea
+        .Where(b => !b.disappearing && b.GetComponentInChildren<UnityEngine.UI.Text>().text.Length > 3)
         .Select(b => (b, Scenes.Calls.SelectMany(day => day).First(c => c.text[1].StartsWith(b.GetComponentInChildren<UnityEngine.UI.Text>().text.TrimEnd('\n').Split('\n')[0])).answer))
         .ToArray();
 
@@ -52,7 +52,7 @@ public class WorkGameTests {
     public void UnansweredCallsTimeOutAsMisses() {
         using var play = Work(difficulty: "0, 3, 2, 0.5, 0.5");
         var closing = new List<bool>();
-        foreach (var bubble in Object.FindObjectsOfType<GhostTextArea>()) bubble.onTimeOverAsObservable.Subscribe(_ => closing.Add(bubble.dissapiering));
+        foreach (var bubble in Object.FindObjectsOfType<GhostTextArea>()) bubble.onTimeOverAsObservable.Subscribe(_ => closing.Add(bubble.disappearing));
         play.Run("wait 25");
         Assert.Equal("Scenario", SceneManager.GetActiveScene().name);
         Assert.Equal(3, ScenarioHierarchy.lastMiss);
@@ -97,7 +97,7 @@ public class WorkGameTests {
         using var play = Work(difficulty: "1, 3, 30, 0.3, 0.3");
         play.Run("wait 6");
         var slots = Enumerable.Range(1, 5).Select(i => GameObject.Find("Bubble" + i).GetComponent<GhostTextArea>()).ToList();
-        var busy = Control.activegGostTextArea.Select(b => slots.IndexOf(b)).OrderBy(i => i).ToList();
+        var busy = Control.activeGhostTextArea.Select(b => slots.IndexOf(b)).OrderBy(i => i).ToList();
         Assert.Equal(3, busy.Count);
         Assert.Equal(busy.Count - 1, busy.Last() - busy.First());
     }
