@@ -126,8 +126,8 @@ public class HundredCalChapterGroup : ChapterGroup
             {
                 // A pivot of (0.5, 0.5) gives the scroll rate that puts the chapter's centre in
                 // the middle of the viewport.
-                var toScollRate = _scrollRect.GetScrollToRate(rectTransform, new Vector2(0.5f, 0.5f));
-                _scrollRect.horizontalNormalizedPosition = toScollRate.x;
+                var toScrollRate = _scrollRect.GetScrollToRate(rectTransform, new Vector2(0.5f, 0.5f));
+                _scrollRect.horizontalNormalizedPosition = toScrollRate.x;
             }
         }
     }
@@ -304,8 +304,8 @@ public class HundredCalChapterGroup : ChapterGroup
         if (!rectTransform)
             return;
 
-        var toScollRate = _scrollRect.GetScrollToRate(rectTransform, new Vector2(0.5f, 0.5f));
-        this._scrollTween = _scrollRect.DOHorizontalNormalizedPos(toScollRate.x, 0.2f).AddTo(this);
+        var toScrollRate = _scrollRect.GetScrollToRate(rectTransform, new Vector2(0.5f, 0.5f));
+        this._scrollTween = _scrollRect.DOHorizontalNormalizedPos(toScrollRate.x, 0.2f).AddTo(this);
     }
 
     private string _GetCurrentScenario()

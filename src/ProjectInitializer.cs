@@ -53,9 +53,8 @@ public class ProjectInitializer : MonoBehaviour {
     }
 
     private void _InitializeFromSteamWork() {
-        string getSteamAppId = "SteamAppID: ";
         var appId = Steamworks.SteamUtils.GetAppID();
-        Debug.Log(getSteamAppId + appId.m_AppId.ToString());
+        Debug.Log("SteamAppID: " + appId.m_AppId.ToString());
         Debug.Log("userViewName: " + Steamworks.SteamFriends.GetPersonaName());
 
         if(SaveInspector.model.isFirstStartUp) {
@@ -88,8 +87,8 @@ public class ProjectInitializer : MonoBehaviour {
     private async UniTask _BootAsync() {
         _timeCounter = Time.time;
 
-        var loadAssetXml = Addressables.LoadAssetsAsync<UnityEngine.Object>("default", null);
-        await loadAssetXml.Task;
+        var loadAssets = Addressables.LoadAssetsAsync<UnityEngine.Object>("default", null);
+        await loadAssets.Task;
 
         // The splash stays up at least _transitionMinSecond from boot. If loading takes 0.3 s and
         // the minimum is 2, this waits about 1.7 s more.

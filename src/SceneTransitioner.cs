@@ -33,12 +33,12 @@ public static class SceneTransitioner
     /// <summary>
     /// 最後に遷移要求されたシーン名を取得します
     /// </summary>
-    public static string lastOrderScemeName { get; private set; } = string.Empty;
+    public static string lastOrderSceneName { get; private set; } = string.Empty;
 
     /// <summary>
     /// 現在読み込まれているシーン名を取得します
     /// </summary>
-    public static string nowScemeName { get; private set; } = string.Empty;
+    public static string nowSceneName { get; private set; } = string.Empty;
 
     /// <summary>
     /// 初期化処理を行います。
@@ -49,14 +49,14 @@ public static class SceneTransitioner
     public static async UniTask __Initialize(string firstSceneName)
     {
         // 指定された初期シーンをロードする
-        lastOrderScemeName = firstSceneName;
+        lastOrderSceneName = firstSceneName;
         isTransitioning = true;
 
         // The path is built from the name, so the scene asset must sit directly under
         // Assets/Game/Scenes with a matching file name.
         await Addressables.LoadSceneAsync($"Assets/Game/Scenes/{firstSceneName}.unity");
 
-        nowScemeName = lastOrderScemeName;
+        nowSceneName = lastOrderSceneName;
         isTransitioning = false;
 
 
@@ -90,14 +90,14 @@ public static class SceneTransitioner
         {
             // A second request during a transition is dropped, not queued; only the first scene
             // name is loaded.
-            Debug.LogWarning($"SceneTransioner ordered<{sceneName}>,\n but it was already ordered<{lastOrderScemeName}>");
+            Debug.LogWarning($"SceneTransioner ordered<{sceneName}>,\n but it was already ordered<{lastOrderSceneName}>");
             return;
         }
         isTransitioning = true;
 
         // 遷移命令通知
         _onOrderTransitionSubject.OnNext(sceneName);
-        lastOrderScemeName = sceneName;
+        lastOrderSceneName = sceneName;
 
         // 画面を隠すまで待つ
         await FaderCanvas.FadeOut();
@@ -109,7 +109,7 @@ public static class SceneTransitioner
         await Addressables.LoadSceneAsync($"Assets/Game/Scenes/{sceneName}.unity");
 
         // 遷移状態を終了
-        nowScemeName = lastOrderScemeName;
+        nowSceneName = lastOrderSceneName;
         // Cleared before the fade-in finishes, so a new transition may be requested while the
         // screen is still fading in.
         isTransitioning = false;

@@ -107,15 +107,15 @@ public class StaffRollScroller : MonoBehaviour
 		var y = _scrollTarget.localPosition.y;
 
 		// 加速度
-		float accelation = 1f;
+		float acceleration = 1f;
 		// Holding the left mouse button multiplies the speed, 4 by default.
 		if (Input.GetMouseButton(0))
 		{
-			accelation = _accelation;
+			acceleration = _accelation;
 		}
 
 		// 1フレームの移動量を加算して、スクロール更新
-		y += _scrollSpeedPerSec * accelation * Time.deltaTime;
+		y += _scrollSpeedPerSec * acceleration * Time.deltaTime;
 		// Z is dropped because a Vector2 is assigned, so local Z becomes 0.
 		_scrollTarget.localPosition = new Vector2(_scrollTarget.localPosition.x, y);
 	}

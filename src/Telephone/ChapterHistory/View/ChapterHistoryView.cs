@@ -65,14 +65,14 @@ namespace Telephone.ChapterHistory.View
             // come from saved data.
             RefreshFromSaveModel(SaveInspector.model);
 
-            var enbledGroup = _chapterGroupList.Find(m => m.enabled);
+            var enabledGroup = _chapterGroupList.Find(m => m.enabled);
             // Falls back to the first group when none is enabled; this still throws if the list is
             // empty, despite the log above.
-            enbledGroup = enbledGroup != null ? enbledGroup : _chapterGroupList.First();
-            _SetCurrentChapterGroup(enbledGroup.chapterGroupType);
+            enabledGroup = enabledGroup != null ? enabledGroup : _chapterGroupList.First();
+            _SetCurrentChapterGroup(enabledGroup.chapterGroupType);
 
             _chapterGroupDropdown.chapterGroupTypeAsObservable
-                .Subscribe(_OnSelectDoropdownChapterGroup)
+                .Subscribe(_OnSelectDropdownChapterGroup)
                 .AddTo(this);
 
             // Ties the composite's lifetime to this GameObject, so anything added to it is
@@ -110,7 +110,7 @@ namespace Telephone.ChapterHistory.View
             }
         }
 
-        void _OnSelectDoropdownChapterGroup(ChapterGroupType chapterGroupType)
+        void _OnSelectDropdownChapterGroup(ChapterGroupType chapterGroupType)
         {
             _SetCurrentChapterGroup(chapterGroupType);
         }
