@@ -16,15 +16,15 @@ public class StableAspect : MonoBehaviour
     private void Awake()
     {
         float currentAspect = (float)Screen.height / (float)Screen.width;
-        float canaspect = height / width;
+        float targetAspect = height / width;
         cam = GetComponent<Camera>();
         cam.orthographicSize = height / 2 / pixelPerUnit;
 
         // Screen wider than 16:9 portrait: the viewport is narrowed and centred, giving pillarbox
         // bars.
-        if (canaspect > currentAspect)
+        if (targetAspect > currentAspect)
         {
-            float rateInHeight = height / (float)Screen.height;
+            float rateInHeight = height / Screen.height;
             float heightInWidth = Screen.width * rateInHeight;
             float scale = width / heightInWidth;
             // Example: a 1920x1080 screen gives rate 1, heightInWidth 1920, scale 0.5625, so the
@@ -35,7 +35,7 @@ public class StableAspect : MonoBehaviour
         {
             // Screen taller than the target: full viewport, with the view height enlarged so the
             // full 1080 width stays visible.
-            float scale = currentAspect / canaspect;
+            float scale = currentAspect / targetAspect;
             cam.orthographicSize *= scale;
             cam.rect = new Rect(0, 0, 1, 1);
         }

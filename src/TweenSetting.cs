@@ -3,13 +3,13 @@ using UnityEngine;
 /// <summary>
 /// Holds an end value and a time (default 1) for a tween, set in the editor.
 /// </summary>
-public class TweenSetting<_T> : ScriptableObject
+public class TweenSetting<T> : ScriptableObject
 {
     [SerializeField]
-    private _T _endValue = default;
+    private T _endValue = default;
     [SerializeField]
     private float _time = 1f;
 
-    public _T endValue { get { return _endValue; } }
+    public T endValue { get { return _endValue; } }
     public float time { get { return _time; } }
 }

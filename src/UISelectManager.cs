@@ -41,12 +41,12 @@ public class UISelectManager : MonoBehaviour
         RewiredControllerConectionManager
             .firstPlayerInputActionAsObservable
             .Where(inputEvent => inputEvent.GetButtonDown() || inputEvent.GetAxis() != 0)
-            .Subscribe(__OnInputEvent)
+            .Subscribe(_OnInputEvent)
             .AddTo(this);
         
         _currentEventSystem = _FindCurrentEventSystem();
-        SceneManager.sceneUnloaded += __OnSceneUnloaded;
-        SceneManager.sceneLoaded += __OnSceneLoaded;
+        SceneManager.sceneUnloaded += _OnSceneUnloaded;
+        SceneManager.sceneLoaded += _OnSceneLoaded;
     }
 
     private void Update()
@@ -59,14 +59,14 @@ public class UISelectManager : MonoBehaviour
         
         if(_IsAnyMouseInput())
         {
-            _SwitccMouseMode(true);
+            _SwitchMouseMode(true);
         }
     }
 
     private void OnDestroy()
     {
-        SceneManager.sceneUnloaded -= __OnSceneUnloaded;
-        SceneManager.sceneLoaded -= __OnSceneLoaded;
+        SceneManager.sceneUnloaded -= _OnSceneUnloaded;
+        SceneManager.sceneLoaded -= _OnSceneLoaded;
     }
 
     private bool _IsAnyMouseInput()
@@ -92,7 +92,7 @@ public class UISelectManager : MonoBehaviour
         return false;
     }
 
-    private void _SwitccMouseMode(bool mode)
+    private void _SwitchMouseMode(bool mode)
     {
         Debug.Log($"MouseMode:{mode}");
         
@@ -102,11 +102,11 @@ public class UISelectManager : MonoBehaviour
         _mouseModeSubject.OnNext(_isMouseMode);
     }
     
-    private void __OnInputEvent(InputActionEventData eventData)
+    private void _OnInputEvent(InputActionEventData eventData)
     {
         if(isMouseMode)
         {
-            _SwitccMouseMode(false);
+            _SwitchMouseMode(false);
         }
         
         if(!isAutoFocus)
@@ -142,7 +142,7 @@ public class UISelectManager : MonoBehaviour
         return FindObjectsOfType<EventSystem>().FirstOrDefault();
     }
 
-    private void __OnSceneUnloaded(Scene scene)
+    private void _OnSceneUnloaded(Scene scene)
     {
         if(!_currentEventSystem)
         {
@@ -161,7 +161,7 @@ public class UISelectManager : MonoBehaviour
             .FirstOrDefault();
     }
 
-    private void __OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
+    private void _OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {
         // Keeps the tracked event system and only searches again when none is tracked, such as
         // after its scene was unloaded.

@@ -48,17 +48,17 @@ namespace Sigh.Input
 
 			// If the input setting or player is missing, no button subscriptions are made and the
 			// area ignores all input.
-			this._SubscriveRewiredPlayerButtonEvents();
+			this._SubscribeRewiredPlayerButtonEvents();
 
 			this._directionInputSubject
 				.Subscribe(this._OnInputDirection)
 				.AddTo(this);
 			// Accept and cancel share one subject: true means accept, false means cancel.
-			this._aceptCancelInputSubject
+			this._acceptCancelInputSubject
 				.Where(accept => accept)
 				.Subscribe(_ => this._OnInputAccept())
 				.AddTo(this);
-			this._aceptCancelInputSubject
+			this._acceptCancelInputSubject
 				.Where(accept => !accept)
 				.Subscribe(_ => this._OnInputCancel())
 				.AddTo(this);
@@ -241,7 +241,7 @@ namespace Sigh.Input
 			this._rightSelectableArea.Focus(this);
 		}
 
-		private void _SubscriveRewiredPlayerButtonEvents()
+		private void _SubscribeRewiredPlayerButtonEvents()
 		{
 			if (this._inputSetting == null)
 			{
@@ -265,12 +265,12 @@ namespace Sigh.Input
 
 			this._ToGetButtonObservable(this._inputSetting.acceptCancelInputSetting.acceptKey)
 				.Where(push => push)
-				.Subscribe(push => this._aceptCancelInputSubject.OnNext(true))
+				.Subscribe(push => this._acceptCancelInputSubject.OnNext(true))
 				.AddTo(this);
 
 			this._ToGetButtonObservable(this._inputSetting.acceptCancelInputSetting.cancelKey)
 				.Where(push => push)
-				.Subscribe(push => this._aceptCancelInputSubject.OnNext(false))
+				.Subscribe(push => this._acceptCancelInputSubject.OnNext(false))
 				.AddTo(this);
 		}
 
@@ -348,7 +348,7 @@ namespace Sigh.Input
 		private VerticalSelectableUIArea _rightSelectableArea = null;
 
 		private readonly Subject<FourDirectionInputType> _directionInputSubject = new Subject<FourDirectionInputType>();
-		private readonly Subject<bool> _aceptCancelInputSubject = new Subject<bool>();
+		private readonly Subject<bool> _acceptCancelInputSubject = new Subject<bool>();
 
 		private SelectableUIElement _selectTarget = null;
 		private Rewired.Player _rewiredPlayer = null;
