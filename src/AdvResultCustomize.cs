@@ -277,10 +277,10 @@ public class AdvResultCustomize : MonoBehaviour
             return;
         }
         
-        var charaObject = _resultInstanceMap[resultName];
+        var resultObject = _resultInstanceMap[resultName];
         
-        charaObject.backImage.color = new Color(red, green, blue, alpha);
-        charaObject.stumpImage.color = new Color(red, green, blue, alpha);
+        resultObject.backImage.color = new Color(red, green, blue, alpha);
+        resultObject.stumpImage.color = new Color(red, green, blue, alpha);
     }
 
     /// <summary>

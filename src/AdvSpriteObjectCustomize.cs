@@ -127,7 +127,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
             return;
         }
 
-        string charaName = args[0];
+        string objectName = args[0];
 
         string strLayer = args[1];
         float layer = 0.0f;
@@ -137,14 +137,14 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
 
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("spriteObject<" + charaName + "> is not exist");
+            Debug.LogError("spriteObject<" + objectName + "> is not exist");
             return;
         }
 
         // layer変更.
-        _spriteObjectInstanceMap[charaName].transform.SetSiblingIndex(Mathf.FloorToInt(layer));
+        _spriteObjectInstanceMap[objectName].transform.SetSiblingIndex(Mathf.FloorToInt(layer));
     }
     
     /// <summary>
@@ -161,7 +161,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
         
         // 引数.
-        string charaName = args[0]; // セリフを喋っているキャラの名前.
+        string objectName = args[0]; // オブジェクト名.
         string strScale = args[1];  // スケール.
         string strDuration = args[2];  // 時間.
         Ease ease = Ease.Linear;
@@ -187,14 +187,14 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
 
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("textArea<" + charaName + "> is not exist");
+            Debug.LogError("textArea<" + objectName + "> is not exist");
             return;
         }
         
         // Awaited, so the script waits for the scale tween to finish.
-        await _spriteObjectInstanceMap[charaName]
+        await _spriteObjectInstanceMap[objectName]
             .transform
             .DOScale(scale, duration)
             .SetEase(ease)
@@ -276,7 +276,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         float duration = 1.0f;
         
         // 引数取得:get.
-        string charaName = args[0];
+        string objectName = args[0];
         string strRed = args[1];
         string strGreen = args[2];
         string strBlue = args[3];
@@ -309,13 +309,13 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
 
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("chara<" + charaName + "> is not exist");
+            Debug.LogError("chara<" + objectName + "> is not exist");
             return;
         }
 
-        await _spriteObjectInstanceMap[charaName].ColorTween(r, g, b, a, duration);
+        await _spriteObjectInstanceMap[objectName].ColorTween(r, g, b, a, duration);
     }
     
     /// <summary>
@@ -338,7 +338,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         float alpha = 0.0f;
         
         // 引数取得:get.
-        string charaName = args[0];
+        string objectName = args[0];
         string strRed = args[1];
         string strGreen = args[2];
         string strBlue = args[3];
@@ -365,13 +365,13 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
         
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("chara<" + charaName + "> is not exist");
+            Debug.LogError("chara<" + objectName + "> is not exist");
             return;
         }
         
-        _spriteObjectInstanceMap[charaName].image.color = new Color(red, green, blue, alpha);
+        _spriteObjectInstanceMap[objectName].image.color = new Color(red, green, blue, alpha);
     }
     
     /// <summary>
@@ -391,7 +391,7 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         float alpha = 0.0f;
         
         // 引数取得:get.
-        string charaName = args[0];
+        string objectName = args[0];
         string strAlpha = args[1];
         
         if (!float.TryParse(strAlpha, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha))
@@ -400,16 +400,16 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
         }
         
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("chara<" + charaName + "> is not exist");
+            Debug.LogError("chara<" + objectName + "> is not exist");
             return;
         }
         
-        var charaObject = _spriteObjectInstanceMap[charaName];
+        var spriteObject = _spriteObjectInstanceMap[objectName];
 
-        Color color = charaObject.image.color;
-        charaObject.image.color = new Color(color.r, color.g, color.b, alpha);
+        Color color = spriteObject.image.color;
+        spriteObject.image.color = new Color(color.r, color.g, color.b, alpha);
     }
 
     /// <summary>
@@ -424,17 +424,17 @@ public class AdvSpriteObjectCustomize : MonoBehaviour, IAdvCustomize
             return;
         }
 
-        string charaName = args[0];
+        string objectName = args[0];
 
         // 存在してなかったらerror.
-        if (!_spriteObjectInstanceMap.ContainsKey(charaName))
+        if (!_spriteObjectInstanceMap.ContainsKey(objectName))
         {
-            Debug.LogError("chara<" + charaName + "> is not exist");
+            Debug.LogError("chara<" + objectName + "> is not exist");
             return;
         }
 
-        Destroy(_spriteObjectInstanceMap[charaName].gameObject);
-        _spriteObjectInstanceMap.Remove(charaName);
+        Destroy(_spriteObjectInstanceMap[objectName].gameObject);
+        _spriteObjectInstanceMap.Remove(objectName);
     }
     #endregion
 }
